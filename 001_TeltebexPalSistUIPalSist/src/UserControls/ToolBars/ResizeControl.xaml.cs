@@ -1,0 +1,20 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Teltebex.PalSist.UI.PalSist.UserControls.ToolBars
+{
+    /// <summary>
+    ///     Interaction logic for ResizeControl.xaml
+    /// </summary>
+    public partial class ResizeControl
+    {
+        public ResizeControl()
+        {
+            InitializeComponent();
+
+            // The format {0:###} drops the decimals of the default scale times 100, so a default
+            // of 1.0 shows as 100%.
+            uiScaleSlider.ToolTip = string.Format("Screen scale factor 67% - 300%. Right click mouse to reset to {0:###}%.",Properties.Settings.Default.DefaultWindowScale * 100);
+        }
+    }
+}

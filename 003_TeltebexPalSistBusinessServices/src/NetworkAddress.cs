@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using System.Net;
+
+namespace Teltebex.PalSist.Business.Services
+{
+    public static class NetworkAddress
+    {
+        /// <summary>
+        /// Returns this machine's address as reported by an external web service. On any failure it
+        /// returns an empty string, so callers never see an exception.
+        /// </summary>
+        public static string GetInternetAddress()
+        {
+            string url = "http://checkip.dyndns.org";
+            string ip = string.Empty;
+
+            try
+            {
+                WebRequest wrq = WebRequest.Create(url);
+                WebResponse wrs = wrq.GetResponse();
+                StreamReader sr = new StreamReader(wrs.GetResponseStream());
+                string response = sr.ReadToEnd().Trim();
+                string[] parts = response.Split(':');
+                // Takes the text after the first colon, skips one character and cuts at '<'. For
+                // example "Name: abc<x" yields "abc".
+                string afterColon = parts[1].Substring(1);
+                string[] ipParts = afterColon.Split('<');
+                ip = ipParts[0];
+            }
+            catch
+            {
+            }
+            return ip;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Teltebex.PalSist.Data.DataAccess
+{
+    using System.Data.Entity;
+
+    public class PalSistDbConfiguration : DbConfiguration
+    {
+        public PalSistDbConfiguration()
+        {
+            SetDefaultConnectionFactory(new CustomConnectionFactory());
+        }
+    }
+}
