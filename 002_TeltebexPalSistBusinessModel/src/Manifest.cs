@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 
@@ -312,10 +313,39 @@ namespace Teltebex.PalSist.Business.Model
 
                 propertyName = (propertyName ?? string.Empty);
 
+                if (propertyName == String.Empty || propertyName == "TrailerID")
+                {
+                    if (String.IsNullOrEmpty(TrailerID))
+                        result += "Trailer ID required." + Environment.NewLine;
+                    else if (TrailerID.Length > 20)
+                        result += Maximum20Characters + Environment.NewLine;
+                    else if (TrailerIDExists())
+                        result += TrailerIDAlreadyExits + Environment.NewLine;
+                }
+
+                if (propertyName == String.Empty || propertyName == "Receipt")
+                {
+                    if (!Receipt.HasValue)
+                        result += "Receipt date required." + Environment.NewLine;
+                }
+
                 return result.TrimEnd(new char[] { '\r', '\n' });
             }
         }
         
+
+        /// <summary>
+        /// True when another live manifest of the same account has this trailer ID on the same
+        /// receipt date.
+        /// </summary>
+        private bool TrailerIDExists()
+        {
+            if (Account == null || Account.Manifests == null)
+                return false;
+            return Account.Manifests.Any(m => !ReferenceEquals(m, this) && m.ManifestID != ManifestID && !m.IsDeleted &&
+                String.Equals(m.TrailerID, TrailerID, StringComparison.OrdinalIgnoreCase) &&
+                m.Receipt?.Date == Receipt?.Date);
+        }
         #endregion
 
         #region INotifyPropertyChanged Members

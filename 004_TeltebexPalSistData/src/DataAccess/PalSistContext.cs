@@ -13,18 +13,18 @@ namespace Teltebex.PalSist.Data.DataAccess
     {
         protected override void Seed(PalSistContext context)
         {
-                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatusEnum.NotAvailable,  SurchargeCode = "A", ShortText = "ND", Description = "Next Day Standard"});
-                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatusEnum.NotAvailable, SurchargeCode = "C", ShortText = "COND", Description = "Collection - Premium"});
-                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatusEnum.NotAvailable, SurchargeCode = "E", ShortText = "NDAM", Description = "Next Day AM"});
-                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatusEnum.NotAvailable, SurchargeCode = "F", ShortText = "SAT", Description = "Saturday AM"});
-                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatusEnum.NotAvailable, SurchargeCode = "H", ShortText = "TIMED", Description = "Timed Delivery (Pre-Booked)"});
-                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatusEnum.NotAvailable, SurchargeCode = "I", ShortText = "RCC", Description = "Remote Contract Collection"});
-                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatusEnum.NotAvailable, SurchargeCode = "Y", ShortText = "ND9A", Description = "Next Day 9am"});
-                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "B", ServiceStatus = (short)ServiceStatusEnum.TNT, SurchargeCode = "B", ShortText = "ECON", Description = "Economy"});
-                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "B", ServiceStatus = (short)ServiceStatusEnum.TNT, SurchargeCode = "D", ShortText = "COEC", Description = "Collection - Economy"});
-                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "B", ServiceStatus = (short)ServiceStatusEnum.TNT, SurchargeCode = "J", ShortText = "ECAM", Description = "Economy AM"});
-                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "B", ServiceStatus = (short)ServiceStatusEnum.TNT, SurchargeCode = "K", ShortText = "ECTIME", Description = "Economy Timed"});
-                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "B", ServiceStatus = (short)ServiceStatusEnum.TNT, SurchargeCode = "Z", ShortText = "SATEC", Description = "Saturday Economy AM"});
+                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatus.NotAvailable,  SurchargeCode = "A", ShortText = "ND", Description = "Next Day Standard"});
+                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatus.NotAvailable, SurchargeCode = "C", ShortText = "COND", Description = "Collection - Premium"});
+                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatus.NotAvailable, SurchargeCode = "E", ShortText = "NDAM", Description = "Next Day AM"});
+                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatus.NotAvailable, SurchargeCode = "F", ShortText = "SAT", Description = "Saturday AM"});
+                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatus.NotAvailable, SurchargeCode = "H", ShortText = "TIMED", Description = "Timed Delivery (Pre-Booked)"});
+                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatus.NotAvailable, SurchargeCode = "I", ShortText = "RCC", Description = "Remote Contract Collection"});
+                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "A", ServiceStatus = (short)ServiceStatus.NotAvailable, SurchargeCode = "Y", ShortText = "ND9A", Description = "Next Day 9am"});
+                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "B", ServiceStatus = (short)ServiceStatus.TNT, SurchargeCode = "B", ShortText = "ECON", Description = "Economy"});
+                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "B", ServiceStatus = (short)ServiceStatus.TNT, SurchargeCode = "D", ShortText = "COEC", Description = "Collection - Economy"});
+                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "B", ServiceStatus = (short)ServiceStatus.TNT, SurchargeCode = "J", ShortText = "ECAM", Description = "Economy AM"});
+                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "B", ServiceStatus = (short)ServiceStatus.TNT, SurchargeCode = "K", ShortText = "ECTIME", Description = "Economy Timed"});
+                context.ServiceSurcharges.Add(new ServiceSurcharge { Region = 1, ServiceCode = "B", ServiceStatus = (short)ServiceStatus.TNT, SurchargeCode = "Z", ShortText = "SATEC", Description = "Saturday Economy AM"});
 
                 context.Country.Add(new Country {CountryID = 1,  Description = "Austria",         ISO2 = "AT",  ISO3 = "AUT",  Mask = "+43 0999 000000",         DefaultCode = "+43"});
                 context.Country.Add(new Country {CountryID = 2,  Description = "Belgium",         ISO2 = "BE",  ISO3 = "BEL",  Mask = "+32 099 000000",          DefaultCode = "+32" });
@@ -92,6 +92,8 @@ namespace Teltebex.PalSist.Data.DataAccess
         public DbSet<Pallet> Pallets { get; set; }
         
         public DbSet<User> Users { get; set; } 
+
+        public DbSet<ConItemDef> ConItemDefs { get; set; }
 
         protected override void OnModelCreating(DbModelBuilder modelBuilder)        // Don't create index on FK's
         {

@@ -130,6 +130,26 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
         }
 
         /// <summary>
+        /// The last value taken from the account's trailer ("T") or consignment number ("C")
+        /// sequence.
+        /// </summary>
+        public int GetCurrentSequenceValue(string sequenceType, Account account, string prefix)
+        {
+            var query = "SELECT CAST(current_value AS INT) FROM SYS.SEQUENCES WHERE name = @p0";
+            return dc.Database.SqlQuery<int>(query, sequenceType + account.AccountID.ToString() + prefix).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Takes the next value of the account's trailer ("T") or consignment number ("C")
+        /// sequence.
+        /// </summary>
+        public int NextSequenceValue(string sequenceType, Account account, string prefix)
+        {
+            var query = "SELECT NEXT VALUE FOR [dbo].[" + sequenceType + account.AccountID.ToString() + EscapeSequenceName(prefix) + "]";
+            return dc.Database.SqlQuery<int>(query).FirstOrDefault();
+        }
+
+        /// <summary>
         /// Doubles "]" so the name stays inside its square-bracket quoting. Null gives an empty
         /// string.
         /// </summary>

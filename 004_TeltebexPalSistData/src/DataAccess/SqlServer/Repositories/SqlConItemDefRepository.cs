@@ -30,24 +30,27 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
         #region methods
 
         /// <summary>
-        /// Always returns null whatever the arguments.
+        /// The definitions of one type, ordered by description: the live ones, or all of them
+        /// when showAllRecords is set.
         /// </summary>
         public IQueryable<ConItemDef> GetConItemDefs(ConItemDefType type, bool showAllRecords)
         {
-            IQueryable<ConItemDef> conItemDefs = null;
+            short conItemDefType = (short)type;
 
-            return conItemDefs; 
+            return dc.ConItemDefs.AsNoTracking()
+                .Where(c => c.ConItemDefType == conItemDefType && (showAllRecords || !c.IsDeleted))
+                .OrderBy(c => c.Description);
         }
 
         /// <summary>
-        /// Always returns false.
+        /// True when another live definition of the same type has the same description.
         /// </summary>
         public bool DuplicatesExist(ConItemDef _conItemDefs)
         {
-            bool duplicatesExist = false;
-
-            return duplicatesExist; 
-
+            return dc.ConItemDefs.AsNoTracking().Any(c => c.ConItemDefType == _conItemDefs.ConItemDefType &&
+                                                          c.Description == _conItemDefs.Description &&
+                                                          !c.IsDeleted &&
+                                                          c.ConItemDefID != _conItemDefs.ConItemDefID);
         }
 
         public int Save(ConItemDef conItemDef)
@@ -56,11 +59,16 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
             {
                 try
                 {
-                    // Only new rows are marked Added. An existing definition that is not tracked
-                    // by this context is not written.
+                    // New rows are marked Added; an existing one has its values copied onto the
+                    // tracked row found by key.
                     if (conItemDef.ConItemDefID == 0)
                     {
                         dc.Entry(conItemDef).State = System.Data.Entity.EntityState.Added;
+                    }
+                    else
+                    {
+                        ConItemDef _conItemDef = dc.ConItemDefs.Find(conItemDef.ConItemDefID);
+                        dc.Entry(_conItemDef).CurrentValues.SetValues(conItemDef);
                     }
 
                     return dc.SaveChanges(); 
