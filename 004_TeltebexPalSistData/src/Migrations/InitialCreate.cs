@@ -16,6 +16,161 @@ namespace Teltebex.PalSist.Data.Migrations
         /// </summary>
         public override void Up()
         {
+            // All text columns here are unbounded and nullable; nothing enforces a unique Code.
+            // FuelSurcharge and Insurance keep two decimal places, so 12.345 is stored as 12.35 or
+            // fails, depending on the provider.
+            CreateTable(
+                "Accounts",
+                c => new
+                    {
+                        AccountID = c.Int(nullable: false, identity: true),
+                        Code = c.String(),
+                        Name = c.String(),
+                        TrackTraceID = c.String(),
+                        Password = c.String(),
+                        FuelSurcharge = c.Decimal(nullable: false, precision: 18, scale: 2),
+                        Insurance = c.Decimal(nullable: false, precision: 18, scale: 2),
+                        UseAsCollectionAddress = c.Boolean(nullable: false),
+                    })
+                .PrimaryKey(t => t.AccountID);
+            
+            // This table name is singular, unlike most of the others. Every foreign key and drop
+            // must spell it "Country" exactly.
+            CreateTable(
+                "Country",
+                c => new
+                    {
+                        CountryID = c.Int(nullable: false, identity: true),
+                        Description = c.String(),
+                        ISO2 = c.String(maxLength: 2),
+                        ISO3 = c.String(maxLength: 3),
+                        Mask = c.String(),
+                        RegEx = c.String(),
+                        DefaultCode = c.String(),
+                    })
+                .PrimaryKey(t => t.CountryID);
+            
+            // ServiceCode allows one character and SurchargeCode two; longer values are rejected
+            // on save.
+            CreateTable(
+                "ServiceSurcharges",
+                c => new
+                    {
+                        ServiceSurchargeID = c.Int(nullable: false, identity: true),
+                        Region = c.Short(nullable: false),
+                        ServiceCode = c.String(maxLength: 1),
+                        ServiceStatus = c.Short(nullable: false),
+                        SurchargeCode = c.String(maxLength: 2),
+                        ShortText = c.String(maxLength: 10),
+                        Description = c.String(maxLength: 50),
+                    })
+                .PrimaryKey(t => t.ServiceSurchargeID);
+            
+            // Deleting an account cascades to its manifests and, through them, to their
+            // consignments.
+            CreateTable(
+                "Manifests",
+                c => new
+                    {
+                        ManifestID = c.Int(nullable: false, identity: true),
+                        Number = c.String(maxLength: 10),
+                        TrailerID = c.String(maxLength: 20),
+                        Receipt = c.DateTime(nullable: false),
+                        Notes = c.String(),
+                        Completed = c.Boolean(nullable: false),
+                        EmailSent = c.Boolean(nullable: false),
+                        PaperWorkReceived = c.Boolean(nullable: false),
+                        ConformsToManifest = c.Boolean(nullable: false),
+                        ArrivalDate = c.DateTime(nullable: false),
+                        ArrivalTime = c.Int(nullable: false),
+                        IsDeleted = c.Boolean(nullable: false),
+                        AccountID = c.Int(nullable: false),
+                    })
+                .PrimaryKey(t => t.ManifestID)
+                .ForeignKey("Accounts", t => t.AccountID, cascadeDelete: true)
+                .Index(t => t.AccountID);
+            
+            // Addresses cascade from both Accounts and Country. Deleting an account therefore
+            // reaches its addresses by one path and its consignments through the manifests by
+            // another. On SQL Server, Consignments being reachable by more than one cascading path
+            // is what can make these constraints fail when the database is created. Postcode takes
+            // at most ten characters, and PostcodeKey likewise.
+            CreateTable(
+                "Addresses",
+                c => new
+                    {
+                        AddressID = c.Int(nullable: false, identity: true),
+                        AddressType = c.Short(nullable: false),
+                        AccountID = c.Int(nullable: false),
+                        PostcodeKey = c.String(maxLength: 10),
+                        Postcode = c.String(maxLength: 10),
+                        Contact = c.String(),
+                        CompanyName = c.String(),
+                        Email = c.String(),
+                        Telephone = c.String(),
+                        Fax = c.String(),
+                        Notes = c.String(),
+                        AddressLine1 = c.String(),
+                        AddressLine2 = c.String(),
+                        AddressLine3 = c.String(),
+                        AddressLine4 = c.String(),
+                        AddressLine5 = c.String(),
+                        Town = c.String(),
+                        County = c.String(),
+                        Udprn = c.String(),
+                        IsDeleted = c.Boolean(nullable: false),
+                        Web = c.String(),
+                        CountryID = c.Int(nullable: false),
+                    })
+                .PrimaryKey(t => t.AddressID)
+                .ForeignKey("Accounts", t => t.AccountID, cascadeDelete: true)
+                .ForeignKey("Country", t => t.CountryID, cascadeDelete: true)
+                .Index(t => t.AccountID)
+                .Index(t => t.CountryID);
+            
+            // Deleting a country removes its companies and addresses through the cascades.
+            CreateTable(
+                "Company",
+                c => new
+                    {
+                        CompanyID = c.Int(nullable: false, identity: true),
+                        ImportFileLocate = c.String(),
+                        ExportFileLocate = c.String(),
+                        DOCFileLocate = c.String(),
+                        SMTPAddress = c.String(),
+                        SMTPUsername = c.String(),
+                        SMTPPassword = c.String(),
+                        SMTPPort = c.Int(nullable: false),
+                        SMTPSsl = c.Boolean(nullable: false),
+                        ThirdPartyServiceCode = c.String(),
+                        TrackTrace = c.String(),
+                        StreetLevelKey = c.String(),
+                        PremisesLevelKey = c.String(),
+                        EmailDisclaimer = c.String(),
+                        PostcodeKey = c.String(maxLength: 10),
+                        Postcode = c.String(maxLength: 10),
+                        Contact = c.String(),
+                        CompanyName = c.String(),
+                        Email = c.String(),
+                        Telephone = c.String(),
+                        Fax = c.String(),
+                        Notes = c.String(),
+                        AddressLine1 = c.String(),
+                        AddressLine2 = c.String(),
+                        AddressLine3 = c.String(),
+                        AddressLine4 = c.String(),
+                        AddressLine5 = c.String(),
+                        Town = c.String(),
+                        County = c.String(),
+                        Udprn = c.String(),
+                        IsDeleted = c.Boolean(nullable: false),
+                        Web = c.String(),
+                        CountryID = c.Int(nullable: false),
+                    })
+                .PrimaryKey(t => t.CompanyID)
+                .ForeignKey("Country", t => t.CountryID, cascadeDelete: true)
+                .Index(t => t.CountryID);
+            
             // A consignment must belong to one service surcharge and one manifest, since both key
             // columns are non-nullable. The two address keys are nullable, so either address may
             // be missing. Both point at Addresses, but only the surcharge and manifest keys
@@ -26,27 +181,27 @@ namespace Teltebex.PalSist.Data.Migrations
                 c => new
                     {
                         ConsignmentID = c.Int(nullable: false, identity: true),
-                        ConsignorName = c.String(maxLength: 20),
-                        ConsignorDate = c.DateTime(nullable: false),
-                        CollectionAddressLine1 = c.String(),
-                        CollectionAddressLine2 = c.String(),
-                        Consignor = c.Short(nullable: false),
-                        Consignee = c.Short(nullable: false),
-                        Returned = c.Boolean(nullable: false),
-                        Insurance = c.Boolean(nullable: false),
-                        CodStatusID = c.Short(nullable: false),
-                        CodAmount = c.Decimal(nullable: false, precision: 18, scale: 2),
-                        ConsignmentStatusID = c.Short(nullable: false),
-                        ConsignorType = c.Short(nullable: false),
-                        ConsigneeType = c.Short(nullable: false),
-                        ConsigneeDate = c.DateTime(nullable: false),
-                        Pieces = c.Int(nullable: false),
-                        SpecialCharge = c.String(),
-                        Remarks = c.String(),
-                        ReturnToSender = c.Boolean(nullable: false),
-                        OBH = c.String(),
-                        ConsignmentWeight = c.Decimal(nullable: false, precision: 18, scale: 2),
-                        Manual = c.Boolean(nullable: false),
+                        Number = c.String(maxLength: 20),
+                        Entered = c.DateTime(nullable: false),
+                        CustReference = c.String(),
+                        Notes = c.String(),
+                        Lifts = c.Short(nullable: false),
+                        Weight = c.Short(nullable: false),
+                        Handball = c.Boolean(nullable: false),
+                        TailLift = c.Boolean(nullable: false),
+                        InsCurrency = c.Short(nullable: false),
+                        InsCover = c.Decimal(nullable: false, precision: 18, scale: 2),
+                        Full = c.Short(nullable: false),
+                        Half = c.Short(nullable: false),
+                        Quarter = c.Short(nullable: false),
+                        DelDate = c.DateTime(nullable: false),
+                        DelTime = c.Int(nullable: false),
+                        BINReference = c.String(),
+                        BINContact = c.String(),
+                        BINRequest = c.Boolean(nullable: false),
+                        Service = c.String(),
+                        CustPrice = c.Decimal(nullable: false, precision: 18, scale: 2),
+                        IsDeleted = c.Boolean(nullable: false),
                         ServiceSurchargeID = c.Int(nullable: false),
                         ManifestID = c.Int(nullable: false),
                         CollectionAddressID = c.Int(),
@@ -61,160 +216,6 @@ namespace Teltebex.PalSist.Data.Migrations
                 .Index(t => t.ManifestID)
                 .Index(t => t.CollectionAddressID)
                 .Index(t => t.DeliveryAddressID);
-            
-            // ServiceDesc allows one character and SurchargeDesc two; longer values are rejected
-            // on save.
-            CreateTable(
-                "ServiceSurcharges",
-                c => new
-                    {
-                        ServiceSurchargeID = c.Int(nullable: false, identity: true),
-                        ServiceCode = c.Short(nullable: false),
-                        ServiceDesc = c.String(maxLength: 1),
-                        Surcharge = c.Short(nullable: false),
-                        SurchargeDesc = c.String(maxLength: 2),
-                        SurchargeCode = c.String(maxLength: 10),
-                        ServiceType = c.String(maxLength: 50),
-                    })
-                .PrimaryKey(t => t.ServiceSurchargeID);
-            
-            // Deleting an account cascades to its manifests and, through them, to their
-            // consignments.
-            CreateTable(
-                "Manifests",
-                c => new
-                    {
-                        ManifestID = c.Int(nullable: false, identity: true),
-                        ManifestCode = c.String(maxLength: 10),
-                        ManifestName = c.String(maxLength: 20),
-                        ManifestStatusDate = c.DateTime(nullable: false),
-                        Remarks = c.String(),
-                        Printed = c.Boolean(nullable: false),
-                        ExportedEMS = c.Boolean(nullable: false),
-                        ExportedMail = c.Boolean(nullable: false),
-                        ExportedRef = c.Boolean(nullable: false),
-                        StatusDate = c.DateTime(nullable: false),
-                        ManifestStatusID = c.Int(nullable: false),
-                        AccountID = c.Int(nullable: false),
-                    })
-                .PrimaryKey(t => t.ManifestID)
-                .ForeignKey("Accounts", t => t.AccountID, cascadeDelete: true)
-                .Index(t => t.AccountID);
-            
-            // All text columns here are unbounded and nullable; nothing enforces a unique
-            // AccountCode. CreditLimit and Balance keep two decimal places, so 12.345 is stored as
-            // 12.35 or fails, depending on the provider.
-            CreateTable(
-                "Accounts",
-                c => new
-                    {
-                        AccountID = c.Int(nullable: false, identity: true),
-                        AccountCode = c.String(),
-                        Name = c.String(),
-                        CompanyName = c.String(),
-                        CountryCode = c.String(),
-                        CreditLimit = c.Decimal(nullable: false, precision: 18, scale: 2),
-                        Balance = c.Decimal(nullable: false, precision: 18, scale: 2),
-                        Active = c.Boolean(nullable: false),
-                    })
-                .PrimaryKey(t => t.AccountID);
-            
-            // Addresses cascade from both Accounts and Country. Deleting an account therefore
-            // reaches its addresses by one path and its consignments through the manifests by
-            // another. On SQL Server, Consignments being reachable by more than one cascading path
-            // is what can make these constraints fail when the database is created. City takes at
-            // most ten characters, and PostalCode likewise.
-            CreateTable(
-                "Addresses",
-                c => new
-                    {
-                        AddressID = c.Int(nullable: false, identity: true),
-                        LineNumber = c.Short(nullable: false),
-                        AccountID = c.Int(nullable: false),
-                        PostalCode = c.String(maxLength: 10),
-                        City = c.String(maxLength: 10),
-                        Address1 = c.String(),
-                        Address2 = c.String(),
-                        Address3 = c.String(),
-                        Address4 = c.String(),
-                        Address5 = c.String(),
-                        ContactName = c.String(),
-                        Telephone = c.String(),
-                        Mobile = c.String(),
-                        Fax = c.String(),
-                        Email = c.String(),
-                        ShortName = c.String(),
-                        Type = c.String(),
-                        PrintFlag = c.String(),
-                        BatchPrintFlag = c.String(),
-                        DefaultAddress = c.Boolean(nullable: false),
-                        Remarks = c.String(),
-                        CountryID = c.Int(nullable: false),
-                    })
-                .PrimaryKey(t => t.AddressID)
-                .ForeignKey("Accounts", t => t.AccountID, cascadeDelete: true)
-                .ForeignKey("Country", t => t.CountryID, cascadeDelete: true)
-                .Index(t => t.AccountID)
-                .Index(t => t.CountryID);
-            
-            // This table name is singular, unlike most of the others. Every foreign key and drop
-            // must spell it "Country" exactly.
-            CreateTable(
-                "Country",
-                c => new
-                    {
-                        CountryID = c.Int(nullable: false, identity: true),
-                        CountryName = c.String(),
-                        CountryCode = c.String(maxLength: 2),
-                        CountryDesc = c.String(maxLength: 3),
-                        UpdateTimeStamp = c.String(),
-                        DialingCode = c.String(),
-                        UpdateUserID = c.String(),
-                    })
-                .PrimaryKey(t => t.CountryID);
-            
-            // Deleting a country removes its companies and addresses through the cascades.
-            CreateTable(
-                "Company",
-                c => new
-                    {
-                        CompanyID = c.Int(nullable: false, identity: true),
-                        CompanyCode = c.String(),
-                        Name = c.String(),
-                        PostCode = c.String(),
-                        City = c.String(),
-                        Telephone = c.String(),
-                        Fax = c.String(),
-                        CountryID = c.Int(nullable: false),
-                        Active = c.Boolean(nullable: false),
-                        Email = c.String(),
-                        AutoID = c.String(),
-                        RegistrationNo = c.String(),
-                        Updateuser = c.String(),
-                        LocalTelephone = c.String(maxLength: 10),
-                        LocalFax = c.String(maxLength: 10),
-                        LocalAddress = c.String(),
-                        The_Geom = c.String(),
-                        Address1 = c.String(),
-                        Address2 = c.String(),
-                        Address3 = c.String(),
-                        Address4 = c.String(),
-                        Mobile = c.String(),
-                        Website = c.String(),
-                        ContactName = c.String(),
-                        VatNo = c.String(),
-                        BankName = c.String(),
-                        BankAccount = c.String(),
-                        LocalCity = c.String(),
-                        LocalPostCode = c.String(),
-                        Remarks = c.String(),
-                        UseHandheld = c.Boolean(nullable: false),
-                        UpdateTimeStamp = c.String(),
-                        UserCode = c.Int(nullable: false),
-                    })
-                .PrimaryKey(t => t.CompanyID)
-                .ForeignKey("Country", t => t.CountryID, cascadeDelete: true)
-                .Index(t => t.CountryID);
             
         }
         
