@@ -13,7 +13,7 @@ namespace Teltebex.PalSist.Data.Migrations
         }
 
         /// <summary>
-        /// Runs after each migration update; left empty, so no initial data is seeded.
+        /// Runs after each migration update; left empty, since InitialCreate adds the built-in rows.
         /// </summary>
         protected override void Seed(Teltebex.PalSist.Data.DataAccess.PalSistContext context)
         {

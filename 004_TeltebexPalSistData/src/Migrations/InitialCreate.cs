@@ -217,6 +217,56 @@ namespace Teltebex.PalSist.Data.Migrations
                 .Index(t => t.CollectionAddressID)
                 .Index(t => t.DeliveryAddressID);
             
+            
+            // The built-in service surcharges (IDs 1-12, which ServiceType and the timed delivery
+            // checks name) and the countries (IDs 1-34, as CountryName), the same rows as
+            // CreatePalSistWithSeedData, whose initializer MigrateDatabaseToLatestVersion replaces.
+            Sql("INSERT INTO [ServiceSurcharges] ([Region], [ServiceCode], [ServiceStatus], [SurchargeCode], [ShortText], [Description]) VALUES (1, N'A', 1, N'A', N'ND', N'Next Day Standard')");
+            Sql("INSERT INTO [ServiceSurcharges] ([Region], [ServiceCode], [ServiceStatus], [SurchargeCode], [ShortText], [Description]) VALUES (1, N'A', 1, N'C', N'COND', N'Collection - Premium')");
+            Sql("INSERT INTO [ServiceSurcharges] ([Region], [ServiceCode], [ServiceStatus], [SurchargeCode], [ShortText], [Description]) VALUES (1, N'A', 1, N'E', N'NDAM', N'Next Day AM')");
+            Sql("INSERT INTO [ServiceSurcharges] ([Region], [ServiceCode], [ServiceStatus], [SurchargeCode], [ShortText], [Description]) VALUES (1, N'A', 1, N'F', N'SAT', N'Saturday AM')");
+            Sql("INSERT INTO [ServiceSurcharges] ([Region], [ServiceCode], [ServiceStatus], [SurchargeCode], [ShortText], [Description]) VALUES (1, N'A', 1, N'H', N'TIMED', N'Timed Delivery (Pre-Booked)')");
+            Sql("INSERT INTO [ServiceSurcharges] ([Region], [ServiceCode], [ServiceStatus], [SurchargeCode], [ShortText], [Description]) VALUES (1, N'A', 1, N'I', N'RCC', N'Remote Contract Collection')");
+            Sql("INSERT INTO [ServiceSurcharges] ([Region], [ServiceCode], [ServiceStatus], [SurchargeCode], [ShortText], [Description]) VALUES (1, N'A', 1, N'Y', N'ND9A', N'Next Day 9am')");
+            Sql("INSERT INTO [ServiceSurcharges] ([Region], [ServiceCode], [ServiceStatus], [SurchargeCode], [ShortText], [Description]) VALUES (1, N'B', 2, N'B', N'ECON', N'Economy')");
+            Sql("INSERT INTO [ServiceSurcharges] ([Region], [ServiceCode], [ServiceStatus], [SurchargeCode], [ShortText], [Description]) VALUES (1, N'B', 2, N'D', N'COEC', N'Collection - Economy')");
+            Sql("INSERT INTO [ServiceSurcharges] ([Region], [ServiceCode], [ServiceStatus], [SurchargeCode], [ShortText], [Description]) VALUES (1, N'B', 2, N'J', N'ECAM', N'Economy AM')");
+            Sql("INSERT INTO [ServiceSurcharges] ([Region], [ServiceCode], [ServiceStatus], [SurchargeCode], [ShortText], [Description]) VALUES (1, N'B', 2, N'K', N'ECTIME', N'Economy Timed')");
+            Sql("INSERT INTO [ServiceSurcharges] ([Region], [ServiceCode], [ServiceStatus], [SurchargeCode], [ShortText], [Description]) VALUES (1, N'B', 2, N'Z', N'SATEC', N'Saturday Economy AM')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Austria', N'AT', N'AUT', N'+43 0999 000000', N'+43')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Belgium', N'BE', N'BEL', N'+32 099 000000', N'+32')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Bulgaria', N'BG', N'BGR', N'+35\9 099 000000', N'+359')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Cyprus', N'CY', N'CYP', N'+357 009 000000', N'+357')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Czech Republic', N'CZ', N'CZE', N'+42\0 099 000000', N'+420')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Denmark', N'DK', N'DNK', N'+45 000000', N'+45')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Estonia', N'EE', N'EST', N'+372 099 000000', N'+372')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Finland', N'FI', N'FIN', N'+358 099 000000', N'+358')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'France', N'FR', N'FRA', N'+33 0 000000', N'+33')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Germany', N'DE', N'DEU', N'+4\9 0009 00009 099', N'+49')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Greece', N'GR', N'GRC', N'+3\0 0009 000000', N'+30')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Hungary', N'HU', N'HUN', N'+36 09 000000', N'+36')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Ireland', N'IE', N'IRL', N'+353 099 000000', N'+353')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Italy', N'IT', N'ITA', N'+3\9 099 000000', N'+39')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Latvia', N'LV', N'LVA', N'+371 099 000000', N'+371')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Lithuania', N'LT', N'LTU', N'+37\0 009 000000', N'+370')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Luxembourg', N'LU', N'LUX', N'+352 000000', N'+352')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Malta', N'MT', N'MLT', N'+356 000000', N'+356')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Netherlands', N'NL', N'NLD', N'+31 999 000000', N'+31')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Poland', N'PL', N'POL', N'+48 009 000000', N'+48')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Portugal', N'PT', N'PRT', N'+351 099 000000', N'+351')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Romania', N'RO', N'ROU', N'+32 0009 000000', N'+32')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Slovakia', N'SK', N'SVK', N'+421 09 000000', N'+421')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Slovenia', N'SI', N'SVN', N'+386 0 000000', N'+386')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Spain', N'ES', N'ESP', N'+34 009 000000', N'+34')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Sweden', N'SE', N'SWE', N'+46 009 000000', N'+46')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Switzerland', N'CH', N'CHE', N'+41 (0) 0000 000000', N'+41')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'England', N'GB', N'GBR', N'+44 (0) 0000 000000', N'+44')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Scotland', N'GB', N'GBR', N'+44 (0) 0000 000000', N'+44')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Wales', N'GB', N'GBR', N'+44 (0) 0000 000000', N'+44')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Northern Ireland', N'GB', N'GBR', N'+44 (0) 0000 000000', N'+44')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Isle of Man', N'GB', N'GBR', N'+44 (0) 0000 000000', N'+44')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Channel Islands', N'GB', N'GBR', N'+44 (0) 0000 000000', N'+44')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'UK', N'GB', N'GBR', N'+44 (0) 0000 000000', N'+44')");
         }
         
         public override void Down()
