@@ -8,7 +8,6 @@ using System.Windows.Data;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using SHDocVw;
-using mshtml;
 using Xceed.Wpf.Toolkit;
 using Xceed.Wpf.Toolkit.Primitives;
 

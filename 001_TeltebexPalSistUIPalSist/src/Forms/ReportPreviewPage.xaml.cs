@@ -6,7 +6,6 @@ using System.Runtime.InteropServices;
 using System.Windows.Navigation;
 using System.Windows.Threading;
 using SHDocVw;
-using mshtml;
 using Teltebex.PalSist.Business.Services;
 
 namespace Teltebex.PalSist.UI.PalSist.Forms
