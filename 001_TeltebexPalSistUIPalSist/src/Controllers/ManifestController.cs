@@ -16,7 +16,6 @@ using System.IO;
 using System.Windows.Data;
 using Xceed.Wpf.Toolkit.Primitives;
 using Xceed.Wpf.Toolkit;
-using Teltebex.PalSist.Business.Model.Comparer;
 
 namespace Teltebex.PalSist.UI.PalSist.Controllers
 {

@@ -30,7 +30,7 @@ namespace Teltebex.PalSist.UI.PalSist.Converters
                 }
                 else
                 {
-                    return ((DataModels.WeekDays)DataModels.WeekDays.None).Description();
+                    return DataModels.EnumExtensions.Description(DataModels.WeekDays.None);
                 }
             }
             else

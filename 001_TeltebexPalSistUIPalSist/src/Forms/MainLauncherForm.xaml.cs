@@ -1167,15 +1167,15 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                 {
                     helpFileToDisplay = "http://www.product.example/help/Help.html?Addressing.html";
                 }
-                else if (userPreferencesPage.preferenceTabs.SelectedIndex == 4)
+                else if (userPreferencesPage.preferenceTabs.SelectedIndex == 4 || userPreferencesPage.preferenceTabs.SelectedIndex == 5)
                 {
                     helpFileToDisplay = "http://www.product.example/help/Help.html?Pallets.html";
                 }
-                else if (userPreferencesPage.preferenceTabs.SelectedIndex == 5)
+                else if (userPreferencesPage.preferenceTabs.SelectedIndex == 6)
                 {
                     helpFileToDisplay = "http://www.product.example/help/Help.html?Service.html";
                 }
-                else if (userPreferencesPage.preferenceTabs.SelectedIndex == 6)
+                else if (userPreferencesPage.preferenceTabs.SelectedIndex == 7)
                 {
                     helpFileToDisplay = "http://www.product.example/help/Help.html?Users.html";                    
                 }
@@ -1362,12 +1362,15 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                 if (HelpForm == null)
                 {                    
                     HelpForm = new HelpForm();                    
+                    HelpForm.Closed += (s, a) => HelpForm = null;
                     HelpForm.palSistHelp.Navigate(NavigationHelper());
                 }
                 else
                 {
                     HelpForm.palSistHelp.Navigate(NavigationHelper());
                 }
+                HelpForm.Show();
+                HelpForm.Activate();
             }
         }
 

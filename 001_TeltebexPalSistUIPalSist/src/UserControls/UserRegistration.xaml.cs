@@ -167,7 +167,7 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
             // Clears a stale error from an earlier validation as soon as text is typed again.
             if (binding.HasError && textbox.Text.Length > 0)
             {
-                Validation.ClearInvalid(binding);
+                System.Windows.Controls.Validation.ClearInvalid(binding);
             }
         }
 

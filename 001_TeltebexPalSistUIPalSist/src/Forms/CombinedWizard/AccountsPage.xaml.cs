@@ -11,7 +11,7 @@ using Teltebex.PalSist.UI.PalSist.Properties;
 using Teltebex.PalSist.UI.PalSist.Commands;
 using System.Windows.Input;
 using Teltebex.PalSist.Data.DataAccess;
-using Teltebex.PalSist.UI.PalSist.Convertors;
+using Teltebex.PalSist.UI.PalSist.Converters;
 using Teltebex.PalSist.UI.PalSist.CustomClasses;
 using Teltebex.PalSist.UI.PalSist.UserControls;
 using Teltebex.PalSist.UI.PalSist.Validation;

@@ -1578,14 +1578,14 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
         private void removePasswordError() {
             BindingExpression be = this.userRegistration.password.GetBindingExpression(PasswordBoxAssistant.BoundPassword);
             if (be.HasError) {
-                Validation.ClearInvalid(be);
+                System.Windows.Controls.Validation.ClearInvalid(be);
             }
         }
 
         private void removeConfirmPasswordError() {
             BindingExpression be = this.userRegistration.confirmPassword.GetBindingExpression(PasswordBoxAssistant.BoundPassword);
             if (be.HasError) {
-                Validation.ClearInvalid(be);
+                System.Windows.Controls.Validation.ClearInvalid(be);
             }
         }
 

@@ -3,7 +3,6 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.ManifestWizard
     using Teltebex.PalSist.UI.PalSist.Properties;
     using Teltebex.PalSist.Business.Model;
     using Teltebex.PalSist.Business.Services;
-    using Teltebex.PalSist.UI.PalSist.Classes;
     using System.ServiceModel;
     using System.Timers;
     using System.Windows;

@@ -2,7 +2,6 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.TrailerArrivesWizard
 {
     using Teltebex.PalSist.Business.Model;
     using Teltebex.PalSist.Business.Services;
-    using Teltebex.PalSist.UI.PalSist.Classes;
     using Teltebex.PalSist.UI.PalSist.Properties;
     using Teltebex.PalSist.UI.PalSist.CustomClasses;
     using Teltebex.PalSist.UI.PalSist.UserControls;

@@ -9,10 +9,8 @@ using System.Reflection;
 using System.Media;
 using Teltebex.PalSist.Business.Model;
 using Teltebex.PalSist.UI.PalSist.Commands;
-using Teltebex.PalSist.UI.PalSist.Utilities;
 using Teltebex.PalSist.UI.PalSist.Forms;
 using Teltebex.PalSist.UI.PalSist.CustomClasses;
-using Teltebex.PalSist.UI.PalSist.ViewModels;
 
 
 namespace Teltebex.PalSist.UI.PalSist.UserControls.PODSist

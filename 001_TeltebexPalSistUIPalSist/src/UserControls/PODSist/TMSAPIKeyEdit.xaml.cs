@@ -2,7 +2,6 @@ using System;
 using Teltebex.PalSist.Business.Model;
 using Teltebex.PalSist.UI.PalSist.CustomClasses;
 using Teltebex.PalSist.UI.PalSist.Forms;
-using Teltebex.PalSist.UI.PalSist.Forms.Shared;
 using System.Net;
 using System.Runtime.InteropServices;
 using System.Text.RegularExpressions;

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -15,6 +16,14 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.ToolBars
             // The format {0:###} drops the decimals of the default scale times 100, so a default
             // of 1.0 shows as 100%.
             uiScaleSlider.ToolTip = string.Format("Screen scale factor 67% - 300%. Right click mouse to reset to {0:###}%.",Properties.Settings.Default.DefaultWindowScale * 100);
+
+            // The up-down shows the slider's scale as a percentage, and sets it.
+            uiScaleSlider.ValueChanged += (s, e) => uiIntergerUpDown.Value = (int)Math.Round(e.NewValue * 100);
+            uiIntergerUpDown.ValueChanged += (s, e) =>
+            {
+                if (uiIntergerUpDown.Value.HasValue && uiIntergerUpDown.Value != (int)Math.Round(uiScaleSlider.Value * 100))
+                    uiScaleSlider.Value = uiIntergerUpDown.Value.Value / 100.0;
+            };
         }
     }
 }
