@@ -5,7 +5,7 @@ using DataModels = Teltebex.PalSist.Business.Model;
 namespace Teltebex.PalSist.UI.PalSist.Converters
 {
     /// <summary>
-    /// Empty text gives NotProcessed; null throws on ToString. ConvertBack returns int.
+    /// Empty text gives NotProcessed; null throws on ToString. ConvertBack returns Int16.
     /// </summary>
     class ServiceStatusEnumConverter : IValueConverter
     {
@@ -22,7 +22,7 @@ namespace Teltebex.PalSist.UI.PalSist.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return (Int32)((DataModels.ServiceStatus)Enum.Parse(typeof(DataModels.ServiceStatus), value.ToString(), true));
+            return (Int16)((DataModels.ServiceStatus)Enum.Parse(typeof(DataModels.ServiceStatus), value.ToString(), true));
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Teltebex.PalSist.UI.PalSist.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            return (int)((DataModels.Region)Enum.Parse(typeof(DataModels.Region), value.ToString(), true));
+            return (Int16)((DataModels.Region)Enum.Parse(typeof(DataModels.Region), value.ToString(), true));
         }
     }
 }
