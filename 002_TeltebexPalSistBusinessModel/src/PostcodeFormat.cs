@@ -65,7 +65,7 @@ namespace Teltebex.PalSist.Business.Model
         /// Environment.NewLine. An empty postcode never matches any pattern, so it always produces
         /// a message.
         /// </summary>
-        public static string Message(int countryID, string postcode, bool fullPostcode)
+        public static string Message(int countryID, string postcode, bool fullPostcode = false)
         {
             // Each branch appends at most once, so the result is never longer than a single line.
             string message = string.Empty;

@@ -39,6 +39,11 @@ namespace Teltebex.PalSist.Business.Services
             return new ObservableCollection<Account>(new SqlAccountRepository(dc).GetAccountsWithCompletedManifests().OrderBy(a => a.Name));
         }
 
+        public ObservableCollection<Account> GetAccountsWithUnCompletedManifests()
+        {
+            return new ObservableCollection<Account>(new SqlAccountRepository(dc).GetAccountsWithUnCompletedManifests().OrderBy(a => a.Name));
+        }
+
         public Account GetAccount(int accountID)
         {
             return new SqlAccountRepository(dc).GetAccounts().Include(a => a.Addresses).SingleOrDefault(a => a.AccountID == accountID);

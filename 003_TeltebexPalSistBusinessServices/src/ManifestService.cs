@@ -32,6 +32,14 @@ namespace Teltebex.PalSist.Business.Services
         }
 
         /// <summary>
+        /// The account's manifests whose trailer is not completed yet.
+        /// </summary>
+        public IEnumerable<Manifest> GetUnCompletedManifests(Account account)
+        {
+            return new SqlManifestRepository(dc).GetUnCompletedManifests(account.AccountID).ToList();
+        }
+
+        /// <summary>
         /// The trailer ID the next saved manifest of the account takes, e.g. "AB000007". Nothing
         /// is taken from the sequence until the manifest is saved.
         /// </summary>

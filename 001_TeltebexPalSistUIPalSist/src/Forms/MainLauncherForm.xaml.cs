@@ -358,7 +358,8 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
 
         private void cmdDeleteManifest_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-
+            if (_trailerController != null)
+                _trailerController.DeleteManifest();
         }
         
         private void cmdDeleteConsignment_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -369,7 +370,8 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
 
         private void cmdDeleteConsignment_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            
+            if (_trailerController != null)
+                _trailerController.DeleteConsignment();
         }
                 
         private void cmdEditConsignment_CanExecute(object sender, CanExecuteRoutedEventArgs e)
@@ -380,7 +382,8 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
 
         private void cmdEditConsignment_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-
+            if (_trailerController != null)
+                _trailerController.EditConsignment();
         }
 
         private void manifestWizardPage4_UseSearchFacility_Loaded(object sender, RoutedEventArgs e)
@@ -489,7 +492,9 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
         {
                         
             wizardButtons.errorDetails.Text = string.Empty;
-            
+
+            if (_trailerController != null)
+                _trailerController.AddConsignment();
         }
 
         private void cmdFinishPage_CanExecute(object sender, CanExecuteRoutedEventArgs e)

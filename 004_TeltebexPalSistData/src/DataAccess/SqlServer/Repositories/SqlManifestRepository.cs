@@ -37,14 +37,27 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
         /// </summary>
         public IQueryable<Manifest> GetCompletedManifests(int accountID)
         {
+            return withConsignments().Where(m => m.AccountID == accountID && m.Completed && !m.EmailSent && !m.IsDeleted)
+                                     .OrderBy(m => m.Receipt);
+        }
+
+        /// <summary>
+        /// The account's manifests whose trailer has not yet been completed.
+        /// </summary>
+        public IQueryable<Manifest> GetUnCompletedManifests(int accountID)
+        {
+            return withConsignments().Where(m => m.AccountID == accountID && !m.Completed && !m.IsDeleted)
+                                     .OrderBy(m => m.Receipt);
+        }
+
+        private IQueryable<Manifest> withConsignments()
+        {
             return dc.Manifests.AsNoTracking()
                 .Include("Account")
                 .Include("Consignments.Pallets")
                 .Include("Consignments.ServiceSurcharge")
                 .Include("Consignments.Collection.Country")
-                .Include("Consignments.Delivery.Country")
-                .Where(m => m.AccountID == accountID && m.Completed && !m.EmailSent && !m.IsDeleted)
-                .OrderBy(m => m.Receipt);
+                .Include("Consignments.Delivery.Country");
         }
 
         /// <summary>
