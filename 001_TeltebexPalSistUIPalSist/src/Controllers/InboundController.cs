@@ -71,6 +71,12 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
             // account has at least one manifest to receive.
             inboundReceiptWizardPage1.DataContext = accountService.GetAccountsWithCompletedManifests();
 
+            // A CSV file dropped on the import page is imported; closing the launcher while
+            // the receipt is mailed waits, and an unsent receipt is removed.
+            inboundReceiptWizardPage3.AllowDrop = true;
+            inboundReceiptWizardPage3.Drop += Window_Drop;
+            _mainLauncherForm.Closing += Window_Closing;
+
             _bw = new BackgroundWorker();
             _bw.DoWork += bw_DoWork;
             _bw.RunWorkerCompleted += bw_RunWorkerCompleted;

@@ -238,6 +238,7 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
                 if (!string.IsNullOrEmpty(fileSaved))
                 {
                     MainLauncherForm.saveCount = svc.Save(newManifest);
+                    writeCSVHelper();
 
                     // The confirmation box is queued on the dispatcher rather than shown directly,
                     // so the hide or navigate below runs first and is not held up by the
@@ -267,6 +268,28 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
                 }
             }
 
+        }
+
+        /// <summary>
+        /// Writes the manifest's CSV for the pallet network into the company's export folder (the
+        /// common application data PalSist\Export folder when that does not exist).
+        /// </summary>
+        private void writeCSVHelper()
+        {
+            Company company = App.Company ?? new CompanyService(true).GetCompany();
+            string exportDirectory = Directory.Exists(company.ExportFileLocate) ? company.ExportFileLocate :
+                Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "PalSist\\Export");
+            Directory.CreateDirectory(exportDirectory);
+
+            // The CSV names the countries of the addresses, which the address pages set by ID only.
+            List<Country> countries = new CountryService(true).GetCountry().ToList();
+            foreach (Address address in newManifest.Consignments.SelectMany(c => new[] { c.Collection, c.Delivery }))
+            {
+                if (address != null && address.Country == null)
+                    address.Country = countries.FirstOrDefault(country => country.CountryID == address.CountryID);
+            }
+
+            new ManifestCSVReport().Generate(Path.Combine(exportDirectory, newManifest.TrailerID + "_" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".csv"), newManifest);
         }
 
         /// <summary>
