@@ -16,7 +16,8 @@ namespace Teltebex.PalSist.UI.PalSist.Converters
             {
                 result = System.Convert.ToDecimal(value) * 100;
             }
-            return result;
+            // A percentage up-down takes a whole number.
+            return System.Convert.ChangeType(result, Nullable.GetUnderlyingType(targetType) ?? targetType);
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)

@@ -1304,7 +1304,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
             // country combos can ignore the selection changes the rebind causes.
             accountAddresses.cboCountryList.Tag = "NoChange";
             deliveryAddresses.cboCountryList.Tag = "NoChange";
-            deliveryAddresses.cboCountryList.Tag = "NoChange";
+            collectionAddresses.cboCountryList.Tag = "NoChange";
 
             // The position and item are taken before the source is replaced, because replacing it
             // resets the view.

@@ -235,11 +235,10 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.PODSist
         private bool saveHelper()
         {
             bool retVal = false;
-            // The host name binding is tested twice; the user name binding is never tested.
             if (!string.IsNullOrEmpty(fTPHostName.Text) &&
                 !fTPHostName.GetBindingExpression(TextBox.TextProperty).HasError &&
                 !string.IsNullOrEmpty(fTPUserName.Text) &&
-                !fTPHostName.GetBindingExpression(TextBox.TextProperty).HasError &&
+                !fTPUserName.GetBindingExpression(TextBox.TextProperty).HasError &&
                 !string.IsNullOrEmpty(fTPPassword.Password))
             {
                 retVal = true;
@@ -276,14 +275,12 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.PODSist
                 fTPVerified.IsChecked = false;
 
             System.Windows.Data.BindingExpression passwordTextBinding = tBox.GetBindingExpression(TextBox.TextProperty);
-            // This checks the text box's own CharRemoved flag, while the line below sets the
-            // control's charRemoved field instead.
             if (!tBox.CharRemoved)
             {
                 if (tBox.Text.Length > 20)
                 {
                     SystemSounds.Beep.Play();
-                    charRemoved = true;
+                    tBox.CharRemoved = true;
                     // Assigning Text raises TextChanged again before this handler returns.
                     tBox.Text = tBox.Text.Substring(0, 20);
                     passwordTextBinding.UpdateSource();
