@@ -9,7 +9,7 @@ namespace Teltebex.PalSist.Business.Model
     /// <summary>
     /// An address of an account: its own (billing), collection or delivery address, by AddressType.
     /// </summary>
-    public class Address : INotifyPropertyChanged
+    public class Address : INotifyPropertyChanged, IDataErrorInfo
     {
         public Address()
         {
@@ -334,6 +334,27 @@ namespace Teltebex.PalSist.Business.Model
                 return String.Join(Environment.NewLine, Array.FindAll(lines, l => !String.IsNullOrWhiteSpace(l)));
             }
         }
+
+        #region IDataErrorInfo
+        public string Error { get { return this[null]; } }
+
+        /// <summary>
+        /// The postcode must be filled and in its country's full format.
+        /// </summary>
+        public string this[string propertyName]
+        {
+            get
+            {
+                string result = String.Empty;
+                propertyName = propertyName ?? String.Empty;
+
+                if (propertyName == String.Empty || propertyName == "Postcode")
+                    result += PostcodeFormat.Message(CountryID, Postcode ?? String.Empty, true);
+
+                return result.TrimEnd(new char[] { '\r', '\n' });
+            }
+        }
+        #endregion
 
         #region INotifyPropertyChanged Members
 

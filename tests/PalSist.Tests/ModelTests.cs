@@ -143,6 +143,12 @@ namespace PalSist.Tests
             Assert.StartsWith("Postcode format must be IENN N", PostcodeFormat.Message(13, "IE123", true));
             Assert.Equal(string.Empty, PostcodeFormat.Message(10, "10115", true));
             Assert.StartsWith("Postcode format must be NNNNN", PostcodeFormat.Message(10, "1011", false));
+
+            // An address holds its postcode in the full format of its country.
+            var address = new Address { CountryID = 28, Postcode = "CV22 7QT" };
+            Assert.Equal(string.Empty, address["Postcode"]);
+            address.Postcode = "CV227QT";
+            Assert.StartsWith("Postcode format must be AANN NAA", address.Error);
         }
 
         [Fact]
