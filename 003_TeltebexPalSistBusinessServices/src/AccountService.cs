@@ -11,19 +11,14 @@ namespace Teltebex.PalSist.Business.Services
     /// <summary>
     /// Accounts with their addresses, and the trailer and consignment number sequences.
     /// </summary>
-    public class AccountService
+    public class AccountService : ServiceBase
     {
-        private PalSistContext dc;
-
-        public AccountService(bool lazyLoading)
+        public AccountService(bool lazyLoading) : base(lazyLoading)
         {
-            dc = new PalSistContext();
-            dc.Configuration.LazyLoadingEnabled = lazyLoading;
         }
 
-        public AccountService(PalSistContext palSistContext)
+        public AccountService(PalSistContext palSistContext) : base(palSistContext)
         {
-            dc = palSistContext;
         }
 
         /// <summary>

@@ -6,20 +6,15 @@ namespace Teltebex.PalSist.Business.Services
     using System.Linq;
 
     using Teltebex.PalSist.Business.Model;
-    using Teltebex.PalSist.Data.DataAccess;
     using Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories;
 
     /// <summary>
     /// Saved addresses of all accounts.
     /// </summary>
-    public class AddressService
+    public class AddressService : ServiceBase
     {
-        private PalSistContext dc;
-
-        public AddressService(bool lazyLoading)
+        public AddressService(bool lazyLoading) : base(lazyLoading)
         {
-            dc = new PalSistContext();
-            dc.Configuration.LazyLoadingEnabled = lazyLoading;
         }
 
         /// <summary>

@@ -3,21 +3,15 @@ namespace Teltebex.PalSist.Business.Services
     using System.Linq;
 
     using Teltebex.PalSist.Business.Model;
-    using Teltebex.PalSist.Data.DataAccess;
     using Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories;
 
     /// <summary>
-    /// The company's own details. lazyLoading sets the context's lazy loading, as in every
-    /// service.
+    /// The company's own details.
     /// </summary>
-    public class CompanyService
+    public class CompanyService : ServiceBase
     {
-        private PalSistContext dc;
-
-        public CompanyService(bool lazyLoading)
+        public CompanyService(bool lazyLoading) : base(lazyLoading)
         {
-            dc = new PalSistContext();
-            dc.Configuration.LazyLoadingEnabled = lazyLoading;
         }
 
         /// <summary>

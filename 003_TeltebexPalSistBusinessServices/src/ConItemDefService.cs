@@ -3,24 +3,19 @@ namespace Teltebex.PalSist.Business.Services
     using System.Collections.ObjectModel;
 
     using Teltebex.PalSist.Business.Model;
-    using Teltebex.PalSist.Data.DataAccess;
     using Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories;
 
     /// <summary>
     /// Pallet and parcel definitions. The lists hold deleted ones too; the screens filter them.
     /// </summary>
-    public class ConItemDefService
+    public class ConItemDefService : ServiceBase
     {
-        private PalSistContext dc;
-
         public ConItemDefService() : this(true)
         {
         }
 
-        public ConItemDefService(bool lazyLoading)
+        public ConItemDefService(bool lazyLoading) : base(lazyLoading)
         {
-            dc = new PalSistContext();
-            dc.Configuration.LazyLoadingEnabled = lazyLoading;
         }
 
         public ObservableCollection<ConItemDef> GetPalletDefs()

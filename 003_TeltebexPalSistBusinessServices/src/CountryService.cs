@@ -4,17 +4,12 @@ namespace Teltebex.PalSist.Business.Services
     using System.Linq;
 
     using Teltebex.PalSist.Business.Model;
-    using Teltebex.PalSist.Data.DataAccess;
     using Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories;
 
-    public class CountryService
+    public class CountryService : ServiceBase
     {
-        private PalSistContext dc;
-
-        public CountryService(bool lazyLoading)
+        public CountryService(bool lazyLoading) : base(lazyLoading)
         {
-            dc = new PalSistContext();
-            dc.Configuration.LazyLoadingEnabled = lazyLoading;
         }
 
         public IEnumerable<Country> GetCountry()

@@ -4,23 +4,18 @@ namespace Teltebex.PalSist.Business.Services
     using System.Linq;
 
     using Teltebex.PalSist.Business.Model;
-    using Teltebex.PalSist.Data.DataAccess;
     using Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories;
 
     /// <summary>
     /// Manifests, and the trailer IDs and consignment numbers that accounts generate from their
     /// sequences ("T" and "C", see SqlAccountRepository).
     /// </summary>
-    public class ManifestService
+    public class ManifestService : ServiceBase
     {
         public const string NumberFormat = "D6";
 
-        private PalSistContext dc;
-
-        public ManifestService(bool lazyLoading)
+        public ManifestService(bool lazyLoading) : base(lazyLoading)
         {
-            dc = new PalSistContext();
-            dc.Configuration.LazyLoadingEnabled = lazyLoading;
         }
 
         /// <summary>

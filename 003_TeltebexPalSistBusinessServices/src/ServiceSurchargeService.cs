@@ -3,20 +3,15 @@ namespace Teltebex.PalSist.Business.Services
     using System.Collections.ObjectModel;
 
     using Teltebex.PalSist.Business.Model;
-    using Teltebex.PalSist.Data.DataAccess;
     using Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories;
 
     /// <summary>
     /// The service surcharges of the pallet distributor the settings choose.
     /// </summary>
-    public class ServiceSurchargeService
+    public class ServiceSurchargeService : ServiceBase
     {
-        private PalSistContext dc;
-
-        public ServiceSurchargeService(bool lazyLoading)
+        public ServiceSurchargeService(bool lazyLoading) : base(lazyLoading)
         {
-            dc = new PalSistContext();
-            dc.Configuration.LazyLoadingEnabled = lazyLoading;
         }
 
         /// <summary>

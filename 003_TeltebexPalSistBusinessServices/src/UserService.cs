@@ -3,17 +3,12 @@ namespace Teltebex.PalSist.Business.Services
     using System.Collections.ObjectModel;
 
     using Teltebex.PalSist.Business.Model;
-    using Teltebex.PalSist.Data.DataAccess;
     using Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories;
 
-    public class UserService
+    public class UserService : ServiceBase
     {
-        private PalSistContext dc;
-
-        public UserService(bool lazyLoading)
+        public UserService(bool lazyLoading) : base(lazyLoading)
         {
-            dc = new PalSistContext();
-            dc.Configuration.LazyLoadingEnabled = lazyLoading;
         }
 
         /// <summary>

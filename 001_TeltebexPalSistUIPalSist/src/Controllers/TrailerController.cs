@@ -67,11 +67,12 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
         {
             _mainLauncherForm.Title = "Trailer Arrives Wizard - " + loadedPage.Title;
             bool onConsignments = loadedPage == trailerArrivesWizardPage3;
-            _mainLauncherForm.consignmentAdminButtons.addTrailerConsignment.Visibility = onConsignments ? Visibility.Visible : Visibility.Collapsed;
-            _mainLauncherForm.consignmentAdminButtons.editTrailerConsignment.Visibility = onConsignments ? Visibility.Visible : Visibility.Collapsed;
-            _mainLauncherForm.consignmentAdminButtons.deleteTrailerConsignment.Visibility = onConsignments ? Visibility.Visible : Visibility.Collapsed;
-            _mainLauncherForm.consignmentAdminButtons.deleteManifest.Visibility = onConsignments ? Visibility.Visible : Visibility.Collapsed;
-            _mainLauncherForm.consignmentAdminButtons.completedTrailer.Visibility = onConsignments ? Visibility.Visible : Visibility.Collapsed;
+            Visibility consignmentButtons = onConsignments ? Visibility.Visible : Visibility.Collapsed;
+            _mainLauncherForm.consignmentAdminButtons.addTrailerConsignment.Visibility = consignmentButtons;
+            _mainLauncherForm.consignmentAdminButtons.editTrailerConsignment.Visibility = consignmentButtons;
+            _mainLauncherForm.consignmentAdminButtons.deleteTrailerConsignment.Visibility = consignmentButtons;
+            _mainLauncherForm.consignmentAdminButtons.deleteManifest.Visibility = consignmentButtons;
+            _mainLauncherForm.consignmentAdminButtons.completedTrailer.Visibility = consignmentButtons;
             _mainLauncherForm.collectionAddress.Visibility = loadedPage == trailerArrivesWizardPage4 ? Visibility.Visible : Visibility.Collapsed;
             _mainLauncherForm.savePartialMainfests.Visibility = onConsignments ? Visibility.Visible : Visibility.Hidden;
 
