@@ -11,7 +11,9 @@ using System.Linq;
 using System.Reflection;
 using System.Xml;
 using System.Xml.Linq;
+using Teltebex.PalSist.Business.Model;
 using Teltebex.PalSist.Data.DataAccess;
+using Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories;
 using Xunit;
 
 namespace PalSist.Tests
@@ -93,6 +95,19 @@ namespace PalSist.Tests
             Assert.Equal("ConItemDefID", keys["ConItemDef"]);
             Assert.Equal("UserID", keys["User"]);
             Assert.Equal("CompanyID", keys["Company"]);
+        }
+
+        [Fact]
+        public void ConItemDefsAreReadByTypeAndDeletedFlag()
+        {
+            using (var context = new PalSistContext())
+            {
+                string sql = new SqlConItemDefRepository(context).GetConItemDefs(ConItemDefType.Parcel, false).ToString();
+                Assert.Contains("FROM [dbo].[ConItemDefs]", sql);
+                Assert.Contains("[ConItemDefType] = @p__linq__0", sql);
+                Assert.Contains("[IsDeleted] <> 1", sql);
+                Assert.Contains("ORDER BY [Project1].[Description]", sql);
+            }
         }
 
         [Fact]
