@@ -18,7 +18,6 @@ namespace Teltebex.PalSist.Business.Model
         {
             Addresses = new ObservableCollection<Address>();
             FTPPortNumber = 21;
-            HasChanges = false;
         }
 
         public int AccountID { get; set; }
@@ -614,14 +613,14 @@ namespace Teltebex.PalSist.Business.Model
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Any change marks the record as changed, so the screens know there is something to save.
+        /// As in Pallet, a change marks the record changed only while someone is subscribed, so
+        /// loading it does not.
         /// </summary>
         protected void NotifyPropertyChanged(String info)
         {
-            if (!HasChanges && info != "HasChanges")
-                HasChanges = true;
             if (PropertyChanged != null)
             {
+                HasChanges = true;
                 PropertyChanged(this, new PropertyChangedEventArgs(info));
             }
         }

@@ -18,10 +18,6 @@ namespace Teltebex.PalSist.Business.Model
         /// </summary>
         public const string DefaultServerDirectory = @"C:\PalSist\POD";
 
-        public Company()
-        {
-            HasChanges = false;
-        }
 
         public int CompanyID { get; set; }
 
@@ -542,14 +538,14 @@ namespace Teltebex.PalSist.Business.Model
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Any change marks the record as changed, so the screens know there is something to save.
+        /// As in Pallet, a change marks the record changed only while someone is subscribed, so
+        /// loading it does not.
         /// </summary>
         protected void NotifyPropertyChanged(String info)
         {
-            if (!HasChanges && info != "HasChanges")
-                HasChanges = true;
             if (PropertyChanged != null)
             {
+                HasChanges = true;
                 PropertyChanged(this, new PropertyChangedEventArgs(info));
             }
         }

@@ -17,7 +17,6 @@ namespace Teltebex.PalSist.Business.Model
             lastNameValue = String.Empty;
             passwordValue = String.Empty;
             passwordHintValue = String.Empty;
-            HasChanges = false;
         }
 
         public int UserID { get; set; }
@@ -226,14 +225,14 @@ namespace Teltebex.PalSist.Business.Model
         public event PropertyChangedEventHandler PropertyChanged;
 
         /// <summary>
-        /// Any change marks the record as changed, so the screens know there is something to save.
+        /// As in Pallet, a change marks the record changed only while someone is subscribed, so
+        /// loading it does not.
         /// </summary>
         protected void NotifyPropertyChanged(String info)
         {
-            if (!HasChanges && info != "HasChanges")
-                HasChanges = true;
             if (PropertyChanged != null)
             {
+                HasChanges = true;
                 PropertyChanged(this, new PropertyChangedEventArgs(info));
             }
         }
