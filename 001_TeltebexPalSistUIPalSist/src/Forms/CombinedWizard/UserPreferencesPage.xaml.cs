@@ -352,7 +352,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
                     this.parcelDefEdit.description.Focus();
                     Keyboard.Focus(this.parcelDefEdit.description);
 
-                    ConItemDef parcelNew = new ConItemDef();
+                    ConItemDef parcelNew = new ConItemDef { ConItemDefType = (short)ConItemDefType.Parcel };
                     this.parcelsView.AddNewItem(parcelNew);
 
                     if (!Properties.Settings.Default.HideInitialErrors) {
