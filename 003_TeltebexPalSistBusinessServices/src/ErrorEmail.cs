@@ -36,19 +36,18 @@ namespace Teltebex.PalSist.Business.Services
                 string errormessage=null;
                 // Concatenating onto null treats it as empty, so this yields just the header.
                 errormessage = errormessage + "PalSist Error - Occurred on " + DateTime.Now.ToLongDateString() + " @ " + DateTime.Now.ToLongTimeString() + Environment.NewLine + Environment.NewLine;
-                errorMessage +=_ex.Message;
+                errormessage +=_ex.Message;
                 // Only two inner levels are included. Deeper causes and the inner stack traces are
                 // left out.
                 if (_ex.InnerException != null)
                 {
-                    errorMessage = errorMessage + _ex.InnerException.Message + Environment.NewLine + Environment.NewLine;
+                    errormessage = errormessage + _ex.InnerException.Message + Environment.NewLine + Environment.NewLine;
                     if (_ex.InnerException.InnerException != null)
                     {
-                        errorMessage = errorMessage + (_ex.InnerException.InnerException.Message + Environment.NewLine);
+                        errormessage = errormessage + (_ex.InnerException.InnerException.Message + Environment.NewLine);
                     }
                 }
 
-                errormessage += errorMessage;
                 errormessage = errormessage + (Environment.NewLine + _ex.StackTrace);
 
                 string strHostName = System.Net.Dns.GetHostName();

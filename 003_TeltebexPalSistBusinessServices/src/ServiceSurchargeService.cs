@@ -23,8 +23,13 @@ namespace Teltebex.PalSist.Business.Services
             return new ObservableCollection<ServiceSurcharge>(new SqlServiceSurchargeRepository(dc).GetServiceSurcharges(palletDistributor, showAllRecords));
         }
 
+        /// <summary>
+        /// A new surcharge is compared with those of the pallet distributor in use.
+        /// </summary>
         public bool CheckForDuplicates(ServiceSurcharge serviceSurcharge)
         {
+            if (serviceSurcharge.ServiceSurchargeID == 0)
+                serviceSurcharge.PalletDistributor = (short)Teltebex.PalSist.UI.PalSist.Properties.Settings.Default.PalletDistributor;
             return new SqlServiceSurchargeRepository(dc).DuplicatesExist(serviceSurcharge);
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows;
 using Teltebex.PalSist.Business.Model;
 using System.Windows.Input;
@@ -38,7 +39,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
 			// Insert code required on object creation below this point.
 			ConItemDefService conItemDefService = new ConItemDefService();
 
-			cboPalletDef.ItemsSource = conItemDefService.GetPalletDefs();
+			cboPalletDef.ItemsSource = conItemDefService.GetPalletDefs().Where(d => !d.IsDeleted).ToList();
 
 			// One setting drives the label, the field and the grid column together, so they always
 			// show or hide as a set.

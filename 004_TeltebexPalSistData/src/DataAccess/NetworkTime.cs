@@ -21,7 +21,7 @@ namespace Teltebex.PalSist.Data.DataAccess
             IPAddress[] addresses = Dns.GetHostEntry(TimeServer).AddressList;
             IPEndPoint ipEndPoint = new IPEndPoint(addresses[0], 123);
 
-            using (Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp))
+            using (Socket socket = new Socket(ipEndPoint.AddressFamily, SocketType.Dgram, ProtocolType.Udp))
             {
                 socket.ReceiveTimeout = 3000;
                 socket.Connect(ipEndPoint);

@@ -2,6 +2,7 @@ using Teltebex.PalSist.Business.Model;
 using System;
 using System.Collections.Generic;
 using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
 using System.Linq;
 
 namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
@@ -93,6 +94,23 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
                         restore.Add(() => { c.Collection = collection; c.Delivery = delivery; });
                     }
 
+                    // A stored consignment is added holding the addresses it has in the database,
+                    // so that its relationships start Unchanged and a move to another address is
+                    // saved as a change.
+                    int manifestID = manifest.ManifestID;
+                    var stored = dc.Consignments.Where(c => c.ManifestID == manifestID)
+                        .Select(c => new { c.ConsignmentID, Collection = (int?)c.Collection.AddressID, Delivery = (int?)c.Delivery.AddressID })
+                        .ToDictionary(c => c.ConsignmentID);
+                    var moves = new List<Action>();
+                    foreach (var c in manifest.Consignments.Where(c => stored.ContainsKey(c.ConsignmentID)))
+                    {
+                        var collection = c.Collection;
+                        var delivery = c.Delivery;
+                        c.Collection = storedAddress(stored[c.ConsignmentID].Collection, addresses);
+                        c.Delivery = storedAddress(stored[c.ConsignmentID].Delivery, addresses);
+                        moves.Add(() => { c.Collection = collection; c.Delivery = delivery; });
+                    }
+
                     dc.Manifests.Add(manifest);
 
                     if (manifest.ManifestID != 0)
@@ -106,6 +124,16 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
                     }
                     foreach (var address in addresses.Values)
                         dc.Entry(address).State = EntityState.Unchanged;
+                    var stateManager = ((IObjectContextAdapter)dc).ObjectContext.ObjectStateManager;
+                    foreach (var c in manifest.Consignments.Where(c => stored.ContainsKey(c.ConsignmentID)))
+                    {
+                        if (c.Collection != null)
+                            stateManager.ChangeRelationshipState(c, c.Collection, x => x.Collection, EntityState.Unchanged);
+                        if (c.Delivery != null)
+                            stateManager.ChangeRelationshipState(c, c.Delivery, x => x.Delivery, EntityState.Unchanged);
+                    }
+                    foreach (var move in moves)
+                        move();
 
                     dc.SaveChanges();
 
@@ -149,6 +177,20 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
                 shared = address;
             }
             return shared;
+        }
+
+        /// <summary>
+        /// The saved address with this ID, as one instance with the others; null for none.
+        /// </summary>
+        private static Address storedAddress(int? addressID, Dictionary<int, Address> addresses)
+        {
+            if (addressID == null)
+                return null;
+
+            Address address;
+            if (!addresses.TryGetValue(addressID.Value, out address))
+                addresses.Add(addressID.Value, address = new Address { AddressID = addressID.Value });
+            return address;
         }
 
         #endregion
