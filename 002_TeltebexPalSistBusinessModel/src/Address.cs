@@ -11,6 +11,30 @@ namespace Teltebex.PalSist.Business.Model
     /// </summary>
     public class Address : INotifyPropertyChanged, IDataErrorInfo
     {
+        /// <summary>
+        /// Defaults for a new address: empty fields in England (CountryID 28).
+        /// </summary>
+        public Address()
+        {
+            postcodeKeyValue = String.Empty;
+            postcodeValue = String.Empty;
+            contactValue = String.Empty;
+            companyNameValue = String.Empty;
+            emailValue = String.Empty;
+            telephoneValue = String.Empty;
+            faxValue = String.Empty;
+            notesValue = String.Empty;
+            addressLine1Value = String.Empty;
+            addressLine2Value = String.Empty;
+            addressLine3Value = String.Empty;
+            addressLine4Value = String.Empty;
+            addressLine5Value = String.Empty;
+            townValue = String.Empty;
+            countyValue = String.Empty;
+            udprnValue = String.Empty;
+            webValue = String.Empty;
+            countryIDValue = 28;
+        }
 
         public int AddressID { get; set; }
 

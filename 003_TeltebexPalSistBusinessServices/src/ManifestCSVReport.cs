@@ -355,8 +355,7 @@ namespace Teltebex.PalSist.Business.Services
                       row["TailLift"] = item.TailLift == true ? "Y" : "N";
                       row["BookIn"] = item.BINRequest == true ? "Y" : "N";
                       row["Instructions"] = item.Notes;
-                      // Each text field is trimmed and capped by limitFieldSize. A null value
-                      // throws there.
+                      // Each text field is trimmed and capped by limitFieldSize.
                       row["ColCompany"] = this.limitFieldSize(item.Collection.CompanyName, 30);
                       row["ColAddress1"] = this.limitFieldSize(item.Collection.AddressLine1, 30);
                       row["ColAddress2"] = this.limitFieldSize(item.Collection.AddressLine2, 30);
@@ -462,10 +461,11 @@ namespace Teltebex.PalSist.Business.Services
 
     /// <summary>
     /// Returns the trimmed value. When it is longer than length, the first length - 1 characters
-    /// are kept, so a 12-character value with length 8 gives 7. A null field throws.
+    /// are kept, so a 12-character value with length 8 gives 7. A null field is empty.
     /// </summary>
     private string limitFieldSize(string field, int length)
     {
+        field = field ?? String.Empty;
         if (field.Trim().Length > length)
         {
             return field.Trim().Substring(0, length - 1);    

@@ -44,7 +44,8 @@ namespace Teltebex.PalSist.Business.Services
 
     /// <summary>
     /// Client of the address look-up web service at the AddressLookupUrl setting. The keys are
-    /// the company's StreetLevelKey and PremisesLevelKey. A refused call throws WebException.
+    /// the company's StreetLevelKey and PremisesLevelKey. When the service refuses a call or can't
+    /// be reached, the finds are empty, the retrieve is an empty address and the balance is zero.
     /// </summary>
     public class PostcodeAnywhereAddressService
     {
@@ -78,6 +79,8 @@ namespace Teltebex.PalSist.Business.Services
         public Address ReturnUKRetrieveById(string key, string id, bool debug)
         {
             XElement found = Call("retrieve", debug, "key", key, "id", id);
+            if (!found.HasAttributes)
+                return new Address();
             return new Address
             {
                 Udprn = (string)found.Attribute("Id"),
@@ -101,8 +104,8 @@ namespace Teltebex.PalSist.Business.Services
                 XElement balance = Call("balance", debug, "key", key);
                 lastBalance = new CreditBalance
                 {
-                    Balance = (double)balance.Attribute("Balance"),
-                    Percentage = (double)balance.Attribute("Percentage")
+                    Balance = (double?)balance.Attribute("Balance") ?? 0,
+                    Percentage = (double?)balance.Attribute("Percentage") ?? 0
                 };
             }
             return lastBalance;
@@ -114,8 +117,17 @@ namespace Teltebex.PalSist.Business.Services
                 String.Join("&", Enumerable.Range(0, query.Length / 2).Select(i => query[2 * i] + "=" + Uri.EscapeDataString(query[2 * i + 1] ?? String.Empty)));
             if (debug)
                 System.Diagnostics.Debug.WriteLine("Address look-up: " + url);
-            using (WebClient client = new WebClient { Encoding = System.Text.Encoding.UTF8 })
-                return XElement.Parse(client.DownloadString(url));
+            try
+            {
+                using (WebClient client = new WebClient { Encoding = System.Text.Encoding.UTF8 })
+                    return XElement.Parse(client.DownloadString(url));
+            }
+            catch (WebException ex)
+            {
+                if (debug)
+                    System.Diagnostics.Debug.WriteLine("Address look-up failed: " + ex.Message);
+                return new XElement("Error");
+            }
         }
 
         private static List<AddressFind> Places(XElement results)

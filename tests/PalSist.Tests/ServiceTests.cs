@@ -108,7 +108,10 @@ namespace PalSist.Tests
                     Assert.Equal(5, balance.Balance);
                     Assert.Equal(0.5, balance.Percentage);
 
-                    Assert.Throws<WebException>(() => service.ReturnAddressUKFind("OTHER", "CV22 7QT", false));
+                    // A key the service refuses gives no answers rather than an error.
+                    Assert.Empty(service.ReturnAddressUKFind("OTHER", "CV22 7QT", false));
+                    Assert.Equal(0, service.ReturnCreditBalance("OTHER", false, true).Balance);
+                    Assert.Equal(string.Empty, service.ReturnUKRetrieveById("OTHER", "1001", false).Udprn);
                 }
                 finally
                 {

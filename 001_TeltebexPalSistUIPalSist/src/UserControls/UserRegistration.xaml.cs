@@ -251,7 +251,7 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
                 passwordChanged = false;
 
                 var cpasswordBoxBinding = confirmPassword.GetBindingExpression(PasswordBoxAssistant.BoundPassword);
-                var user = cpasswordBoxBinding.DataItem as User;
+                var user = cpasswordBoxBinding.ResolvedSource as User;
                 if (user != null)
                 {
                     // ValidateConfirm is true only during this UpdateSource, so the User's confirm

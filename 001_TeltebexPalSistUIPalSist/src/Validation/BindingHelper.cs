@@ -14,19 +14,12 @@ namespace Teltebex.PalSist.UI.PalSist.Validation
             if (expression == null)
                 return value;
 
-            object source = expression.DataItem;
-            if (source == null || expression.ParentBinding.Path == null)
+            // The resolved source is the item itself where the DataContext is a collection view.
+            object source = expression.ResolvedSource;
+            if (source == null || expression.ResolvedSourcePropertyName == null)
                 return null;
-            foreach (string name in expression.ParentBinding.Path.Path.Split('.'))
-            {
-                if (source == null)
-                    return null;
-                var property = source.GetType().GetProperty(name);
-                if (property == null)
-                    return null;
-                source = property.GetValue(source, null);
-            }
-            return source;
+            var property = source.GetType().GetProperty(expression.ResolvedSourcePropertyName);
+            return property == null ? null : property.GetValue(source, null);
         }
     }
 }
