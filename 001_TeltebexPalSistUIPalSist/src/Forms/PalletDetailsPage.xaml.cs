@@ -57,6 +57,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
 			}
 
             palletDetailsUserControl.dataGridPalletDetails.PreviewKeyDown += new KeyEventHandler(dataGridPalletDetails_PreviewKeyDown);
+            rbAddMode.IsChecked = true;
 		}
 
 		#endregion

@@ -37,12 +37,13 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
         }
 
         /// <summary>
-        /// Back to adding pallets to the consignment of the page that holds the grid.
+        /// Back to adding pallets to the consignment of the page that holds the grid, while that
+        /// page is shown.
         /// </summary>
         public void BackintoAddMode()
         {
             var page = VisualTreeHelpers.FindAncestor<Page>(this);
-            var consignment = page == null ? null : page.DataContext as Consignment;
+            var consignment = page == null || !page.IsLoaded ? null : page.DataContext as Consignment;
             if (consignment != null)
                 AddPallet(consignment);
         }
