@@ -19,7 +19,7 @@ using Xceed.Wpf.Toolkit;
 
 namespace Teltebex.PalSist.UI.PalSist.Controllers
 {
-    public class ManifestController : WizardController
+    public class ManifestController
     {
 
         #region private fields
@@ -37,10 +37,20 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
         SpecifyDeliveryDatePage specifyDeliveryDatePage;
         ManifestWizardPage8 manifestWizardPage8;
         PalletDetailsPage palletDetailsPage;
+        public ReportPreviewPage reportPreviewPage;
+
         public Manifest newManifest;
 
         //store consignment
         Consignment newConsignment;
+
+        //stores the current saved document location
+        string fileSaved;
+
+        //stores form reference        
+        MainLauncherForm _mainLauncherForm;
+
+        public string HelpFileToDisplay;
 
         ObservableCollection<ServiceSurcharge> allServiceSurcharges;
 
@@ -1121,6 +1131,35 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
         }
         #endregion
 
+        #region report printing
+
+        /// <summary>
+        /// cleans up the html file created for Report preview.
+        /// </summary>
+        public void CleanUpReportHelper()
+        {
+            if (!string.IsNullOrEmpty(fileSaved))
+            {
+                if (File.Exists(fileSaved))
+                {
+                    try
+                    {
+                        File.Delete(fileSaved);
+                        fileSaved = string.Empty;
+                        reportPreviewPage.reportPreview.Source = null;
+                    }
+                    catch(Exception ex)
+                    {
+                        // A failed delete is rethrown as NotImplementedException carrying the
+                        // message and the inner exception of the original, so callers that catch
+                        // IOException or UnauthorizedAccessException will not see it; fileSaved
+                        // stays set in that case.
+                        throw new NotImplementedException(ex.Message, ex.InnerException);
+                    }
+                }
+            }
+        }
+        #endregion
         #endregion
 
         #region Palletdetails Page

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -10,6 +12,7 @@ using Teltebex.PalSist.Business.Services;
 using Teltebex.PalSist.UI.PalSist.Forms;
 using Teltebex.PalSist.UI.PalSist.Forms.TrailerArrivesWizard;
 using Teltebex.PalSist.UI.PalSist.Properties;
+using Xceed.Wpf.Toolkit.Primitives;
 
 namespace Teltebex.PalSist.UI.PalSist.Controllers
 {
@@ -18,8 +21,18 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
     /// that arrived, its consignments (page 3), each added or edited on page 4, the totals when
     /// the trailer is completed (page 5), then the report preview and the save.
     /// </summary>
-    public class TrailerController : WizardController
+    public class TrailerController
     {
+        //stores form reference        
+        MainLauncherForm _mainLauncherForm;
+
+        public ReportPreviewPage reportPreviewPage;
+
+        //stores the current saved document location
+        string fileSaved;
+
+        public string HelpFileToDisplay;
+
         public TrailerArrivesWizardPage1 trailerArrivesWizardPage1;
         public TrailerArrivesWizardPage2 trailerArrivesWizardPage2;
         public TrailerArrivesWizardPage3 trailerArrivesWizardPage3;
@@ -136,7 +149,19 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
             else if (trailerArrivesWizardPage2.IsLoaded)
                 e.CanExecute = trailerArrivesWizardPage2.dataGridManifests.SelectedItem != null;
             else if (trailerArrivesWizardPage4.IsLoaded)
-                e.CanExecute = Consignment.ValidConsignment(manifest, consignment, false, consignment.ConsignmentID == 0);
+            {
+                // The same checks as the manifest wizard's consignment page; the first control
+                // error, or else what the consignment lacks, is shown.
+                var details = trailerArrivesWizardPage4.consignmentDetails;
+                var bindings = new List<BindingExpression> { details.number.GetBindingExpression(TextBox.TextProperty),
+                                                             details.spinWeight.GetBindingExpression(UpDownBase<int?>.ValueProperty),
+                                                             details.total.GetBindingExpression(TextBlock.TextProperty) };
+                if (Settings.Default.PalletDistributor == 0)
+                    bindings.Add(details.spinLifts.GetBindingExpression(UpDownBase<int?>.ValueProperty));
+                BindingExpression error = bindings.FirstOrDefault(b => b != null && b.HasError);
+                e.CanExecute = Consignment.ValidConsignment(manifest, consignment, true, consignment.ConsignmentID == 0) && error == null;
+                _mainLauncherForm.wizardButtons.errorDetails.Text = error != null ? error.ValidationError.ErrorContent.ToString() : Consignment.UIMessage;
+            }
             else if (trailerArrivesWizardPage5.IsLoaded)
                 e.CanExecute = Settings.Default.Wiz2PreviewReports;
             else
@@ -155,6 +180,13 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
             }
             else if (trailerArrivesWizardPage4.IsLoaded)
             {
+                // Edited addresses are saved as the manifest wizard saves them.
+                foreach (Address address in new[] { consignment.Collection, consignment.Delivery })
+                {
+                    if (address.HasChanges)
+                        new AddressService(true).Save(address);
+                }
+
                 // A new consignment joins the manifest once it is complete.
                 if (!manifest.Consignments.Contains(consignment))
                 {
@@ -314,6 +346,8 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
             {
                 consignment.Collection = accountAddress;
                 addressHelper(trailerArrivesWizardPage4.collectionAddress, consignment.Collection, AddressType.CollectionAddress);
+                trailerArrivesWizardPage4.collectionAddress.EditAddress(false);
+                trailerArrivesWizardPage4.collectionAddress.EditContact(false);
             }
         }
 
@@ -326,6 +360,7 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
             {
                 consignment.Collection = new Address();
                 addressHelper(trailerArrivesWizardPage4.collectionAddress, consignment.Collection, AddressType.CollectionAddress);
+                trailerArrivesWizardPage4.collectionAddress.EditContact(true);
             }
         }
 
@@ -396,6 +431,22 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
             var live = manifest.Consignments.Where(c => !c.IsDeleted).ToList();
             totalConsignments.Text = "Consignments: " + live.Count;
             totalPallets.Text = "Pallets: " + live.Sum(c => c.Total);
+        }
+        #endregion
+
+        #region report printing
+
+        /// <summary>
+        /// cleans up the html file created for Report preview.
+        /// </summary>
+        public void CleanUpReportHelper()
+        {
+            if (!string.IsNullOrEmpty(fileSaved) && File.Exists(fileSaved))
+            {
+                File.Delete(fileSaved);
+                fileSaved = string.Empty;
+                reportPreviewPage.reportPreview.Source = null;
+            }
         }
         #endregion
     }
