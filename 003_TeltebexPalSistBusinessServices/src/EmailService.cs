@@ -53,8 +53,10 @@ namespace Teltebex.PalSist.Business.Services
             using (MailMessage message = new MailMessage())
             using (SmtpClient client = new SmtpClient(company.SMTPAddress, company.SMTPPort))
             {
-                message.From = new MailAddress(company.Email ?? company.SMTPUsername, company.CompanyName);
-                foreach (string to in accountAddress.Email.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries))
+                message.From = new MailAddress(String.IsNullOrEmpty(company.Email) ? company.SMTPUsername : company.Email, company.CompanyName);
+                // As the preview shows it: the first address only, unless several are allowed.
+                string[] addresses = accountAddress.Email.Split(new[] { ',', ';' }, StringSplitOptions.RemoveEmptyEntries);
+                foreach (string to in Teltebex.PalSist.UI.PalSist.Properties.Settings.Default.Wiz3MultipleEmailAddresses ? addresses : addresses.Take(1))
                     message.To.Add(to.Trim());
                 message.Subject = "Manifest - Trailer ID " + manifest.TrailerID + " - Automated Email";
                 message.IsBodyHtml = true;
@@ -71,7 +73,8 @@ namespace Teltebex.PalSist.Business.Services
 
         /// <summary>
         /// The receipt: logo, title, the manifest's details, the receipt text and one table row
-        /// a live consignment, then the company's email disclaimer.
+        /// a live consignment, then the company's email disclaimer. An inbound receipt adds the
+        /// arrival, paperwork, conformity and notes, and each consignment's price.
         /// </summary>
         public static string ReceiptHtml(Manifest manifest, bool inboundReceipt, string logoPath, string receiptText, Company company)
         {
@@ -88,23 +91,31 @@ namespace Teltebex.PalSist.Business.Services
             html.AppendLine("<tr><th>Trailer ID</th><td>" + encode(manifest.TrailerID) + "</td></tr>");
             html.AppendLine("<tr><th>Receipt</th><td>" + (manifest.Receipt.HasValue ? manifest.Receipt.Value.ToString("dd/MM/yyyy") : String.Empty) + "</td></tr>");
             if (inboundReceipt)
+            {
                 html.AppendLine("<tr><th>Arrived</th><td>" + manifest.ArrivalDate.ToString("dd/MM/yyyy") + " " +
                                 TimeSpan.FromSeconds(manifest.ArrivalTime).ToString(@"hh\:mm") + "</td></tr>");
+                html.AppendLine("<tr><th>Paperwork received</th><td>" + (manifest.PaperWorkReceived ? "Yes" : "No") + "</td></tr>");
+                html.AppendLine("<tr><th>Conforms to manifest</th><td>" + (manifest.ConformsToManifest ? "Yes" : "No") + "</td></tr>");
+                html.AppendLine("<tr><th>Notes</th><td>" + encode(manifest.Notes) + "</td></tr>");
+            }
             html.AppendLine("</table>");
             if (!String.IsNullOrEmpty(receiptText))
                 html.AppendLine("<p>" + encode(receiptText) + "</p>");
             html.AppendLine("<table border=\"1\">");
-            html.AppendLine("<tr><th>Number</th><th>Reference</th><th>Delivery</th><th>Postcode</th><th>Service</th><th>Lifts</th><th>Weight</th><th>Full</th><th>Half</th><th>Quarter</th></tr>");
+            html.AppendLine("<tr><th>Number</th><th>Reference</th><th>Delivery</th><th>Postcode</th><th>Service</th><th>Lifts</th><th>Weight</th><th>Full</th><th>Half</th><th>Quarter</th>" +
+                            (inboundReceipt ? "<th>Price</th>" : String.Empty) + "</tr>");
             foreach (var c in consignments)
             {
                 html.AppendLine("<tr><td>" + encode(c.Number) + "</td><td>" + encode(c.CustReference) + "</td><td>" +
                                 encode(c.Delivery == null ? String.Empty : c.Delivery.CompanyName) + "</td><td>" +
                                 encode(c.Delivery == null ? String.Empty : c.Delivery.Postcode) + "</td><td>" +
                                 encode(c.ServiceSurcharge == null ? c.Service : c.ServiceSurcharge.Description) + "</td><td>" +
-                                c.Lifts + "</td><td>" + c.Weight + "</td><td>" + c.Full + "</td><td>" + c.Half + "</td><td>" + c.Quarter + "</td></tr>");
+                                c.Lifts + "</td><td>" + c.Weight + "</td><td>" + c.Full + "</td><td>" + c.Half + "</td><td>" + c.Quarter + "</td>" +
+                                (inboundReceipt ? "<td>" + c.CustPrice.ToString("0.00") + "</td>" : String.Empty) + "</tr>");
             }
             html.AppendLine("<tr><th colspan=\"5\">Total</th><td>" + consignments.Sum(c => c.Lifts) + "</td><td>" + consignments.Sum(c => c.Weight) +
-                            "</td><td>" + consignments.Sum(c => c.Full) + "</td><td>" + consignments.Sum(c => c.Half) + "</td><td>" + consignments.Sum(c => c.Quarter) + "</td></tr>");
+                            "</td><td>" + consignments.Sum(c => c.Full) + "</td><td>" + consignments.Sum(c => c.Half) + "</td><td>" + consignments.Sum(c => c.Quarter) + "</td>" +
+                            (inboundReceipt ? "<td>" + consignments.Sum(c => c.CustPrice).ToString("0.00") + "</td>" : String.Empty) + "</tr>");
             html.AppendLine("</table>");
             if (!String.IsNullOrEmpty(company.EmailDisclaimer))
                 html.AppendLine("<p><small>" + encode(company.EmailDisclaimer) + "</small></p>");

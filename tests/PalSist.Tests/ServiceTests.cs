@@ -52,8 +52,9 @@ namespace PalSist.Tests
         public void ReceiptListsTheLiveConsignmentsOfTheManifest()
         {
             var manifest = new Manifest { TrailerID = "TR<01>", Receipt = new DateTime(2026, 12, 14), ArrivalTime = 37800,
+                                          PaperWorkReceived = true, Notes = "One pallet wet",
                                           Account = new Account { Code = "ACC1", Name = "Avon" } };
-            manifest.Consignments.Add(new Consignment { Number = "C1", Lifts = 2, Weight = 800, Full = 1, Delivery = new Address { CompanyName = "Canal Freight", Postcode = "B1 1AA" } });
+            manifest.Consignments.Add(new Consignment { Number = "C1", Lifts = 2, Weight = 800, Full = 1, CustPrice = 12.5m, Delivery = new Address { CompanyName = "Canal Freight", Postcode = "B1 1AA" } });
             manifest.Consignments.Add(new Consignment { Number = "C2", Lifts = 1, Weight = 100, Quarter = 1 });
             manifest.Consignments.Add(new Consignment { Number = "GONE", Lifts = 9, IsDeleted = true });
             var company = new Company { CompanyName = "Depot", DOCFileLocate = Path.GetTempPath() };
@@ -71,7 +72,13 @@ namespace PalSist.Tests
             Assert.Contains("Canal Freight", html);
             Assert.DoesNotContain("GONE", html);
             Assert.Contains("<th colspan=\"5\">Total</th><td>3</td><td>900</td>", html);
-            Assert.Contains("<h1>Manifest</h1>", EmailService.ReceiptHtml(manifest, false, null, null, company));
+            Assert.Contains("<tr><th>Paperwork received</th><td>Yes</td></tr>", html);
+            Assert.Contains("<tr><th>Conforms to manifest</th><td>No</td></tr>", html);
+            Assert.Contains("One pallet wet", html);
+            Assert.Contains("<td>0</td><td>12.50</td></tr>", html);
+            string sent = EmailService.ReceiptHtml(manifest, false, null, null, company);
+            Assert.Contains("<h1>Manifest</h1>", sent);
+            Assert.DoesNotContain("12.50", sent);
         }
 
         [Fact]

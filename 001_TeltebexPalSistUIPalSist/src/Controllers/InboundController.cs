@@ -361,14 +361,14 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
             }
         }
 
-        private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
+        public void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
             if (_mainLauncherForm.IsEnabled == false)
                 e.Cancel = true;
 
-            // On a close while idle and before an email was sent, the generated receipt is
-            // removed. A sent receipt is kept.
-            if (!emailSent && _mainLauncherForm.IsEnabled)
+            // On a close that goes ahead while idle and before an email was sent, the generated
+            // receipt is removed. A sent receipt is kept.
+            if (!emailSent && _mainLauncherForm.IsEnabled && !e.Cancel)
             {
                 if (!string.IsNullOrEmpty(ManifestFileSaved) && File.Exists(ManifestFileSaved))
                 {

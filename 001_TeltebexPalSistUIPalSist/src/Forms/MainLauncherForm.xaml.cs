@@ -809,7 +809,9 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                 }
 
                 wizardButtons.errorDetails.Text = string.Empty;
-                
+
+                if (_inboundController != null)
+                    Closing -= _inboundController.Window_Closing;
                 _manifestController = null;
                 _trailerController = null;                
                 _inboundController = null;
