@@ -39,18 +39,21 @@ namespace Teltebex.PalSist.UI.PalSist
 
             GetCloudData.ReadUserModules("PalSist");
 
+            // The launcher is the main window before any warning box, so closing that box does
+            // not end the program.
+            var mainLauncherForm = new MainLauncherForm();
+            MainWindow = mainLauncherForm;
+
             try
             {
                 Company = new CompanyService(true).GetCompany();
             }
             catch (Exception ex)
             {
-                MessageBoxHelper.ShowOk(null, "The database cannot be read; choose its server in Preferences." +
+                MessageBoxHelper.ShowOk(null, "The database cannot be read." +
                                               Environment.NewLine + Environment.NewLine + ex.Message, MessageBoxType.Warning);
             }
 
-            var mainLauncherForm = new MainLauncherForm();
-            MainWindow = mainLauncherForm;
             if (splash != null)
                 splash.Close();
 

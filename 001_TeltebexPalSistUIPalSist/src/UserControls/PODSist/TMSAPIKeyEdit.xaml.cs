@@ -57,7 +57,7 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.PODSist
             }
 
 
-            if (tMSAPIKeyVerified.IsLoaded && tMSAPIKeyVerified.IsFocused) tMSAPIKeyVerified.IsChecked = false;
+            if (tMSAPIKeyVerified.IsLoaded && tMSAPIKey.IsFocused) tMSAPIKeyVerified.IsChecked = false;
         }
 
         private void tMSAPIKey_LostFocus(object sender, System.Windows.RoutedEventArgs e)

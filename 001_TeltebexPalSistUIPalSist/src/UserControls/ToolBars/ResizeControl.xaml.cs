@@ -24,6 +24,7 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.ToolBars
                 if (uiIntergerUpDown.Value.HasValue && uiIntergerUpDown.Value != (int)Math.Round(uiScaleSlider.Value * 100))
                     uiScaleSlider.Value = uiIntergerUpDown.Value.Value / 100.0;
             };
+            uiIntergerUpDown.Value = (int)Math.Round(uiScaleSlider.Value * 100);
         }
     }
 }
