@@ -106,8 +106,8 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
                     {
                         var collection = c.Collection;
                         var delivery = c.Delivery;
-                        c.Collection = storedAddress(stored[c.ConsignmentID].Collection, addresses);
-                        c.Delivery = storedAddress(stored[c.ConsignmentID].Delivery, addresses);
+                        c.Collection = storedAddress(stored[c.ConsignmentID].Collection, addresses, restore);
+                        c.Delivery = storedAddress(stored[c.ConsignmentID].Delivery, addresses, restore);
                         moves.Add(() => { c.Collection = collection; c.Delivery = delivery; });
                     }
 
@@ -182,15 +182,9 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
         /// <summary>
         /// The saved address with this ID, as one instance with the others; null for none.
         /// </summary>
-        private static Address storedAddress(int? addressID, Dictionary<int, Address> addresses)
+        private static Address storedAddress(int? addressID, Dictionary<int, Address> addresses, List<Action> restore)
         {
-            if (addressID == null)
-                return null;
-
-            Address address;
-            if (!addresses.TryGetValue(addressID.Value, out address))
-                addresses.Add(addressID.Value, address = new Address { AddressID = addressID.Value });
-            return address;
+            return addressID == null ? null : sharedAddress(new Address { AddressID = addressID.Value }, addresses, restore);
         }
 
         #endregion
