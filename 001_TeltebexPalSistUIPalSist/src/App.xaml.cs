@@ -52,6 +52,12 @@ namespace Teltebex.PalSist.UI.PalSist
             {
                 MessageBoxHelper.ShowOk(null, "The database cannot be read." +
                                               Environment.NewLine + Environment.NewLine + ex.Message, MessageBoxType.Warning);
+                // The login reads its users from the same database, so it has nothing to show.
+                if (Settings.Default.UserLoginModule && GetCloudData.LoginUserModule)
+                {
+                    Shutdown();
+                    return;
+                }
             }
 
             if (splash != null)

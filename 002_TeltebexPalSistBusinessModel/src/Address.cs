@@ -341,6 +341,12 @@ namespace Teltebex.PalSist.Business.Model
         public bool HasChanges { get; set; }
 
         /// <summary>
+        /// The properties that FullAddress is made of: a change of one is a change of FullAddress.
+        /// </summary>
+        private static readonly string[] FullAddressParts = { "CompanyName", "AddressLine1", "AddressLine2",
+            "AddressLine3", "AddressLine4", "AddressLine5", "Town", "County", "Postcode" };
+
+        /// <summary>
         /// The company name, address lines, town, county and postcode that are filled, one to a
         /// line.
         /// </summary>
@@ -390,6 +396,8 @@ namespace Teltebex.PalSist.Business.Model
             {
                 HasChanges = true;
                 PropertyChanged(this, new PropertyChangedEventArgs(info));
+                if (Array.IndexOf(FullAddressParts, info) >= 0)
+                    PropertyChanged(this, new PropertyChangedEventArgs("FullAddress"));
             }
         }
         #endregion

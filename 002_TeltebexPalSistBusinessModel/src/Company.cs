@@ -18,6 +18,13 @@ namespace Teltebex.PalSist.Business.Model
         /// </summary>
         public const string DefaultServerDirectory = @"C:\PalSist\POD";
 
+        /// <summary>
+        /// A new company is in England (CountryID 28), as a new Address is.
+        /// </summary>
+        public Company()
+        {
+            countryIDValue = 28;
+        }
 
         public int CompanyID { get; set; }
 
@@ -533,6 +540,27 @@ namespace Teltebex.PalSist.Business.Model
         [NotMapped]
         public bool HasChanges { get; set; }
 
+        /// <summary>
+        /// The properties that FullAddress is made of: a change of one is a change of FullAddress.
+        /// </summary>
+        private static readonly string[] FullAddressParts = { "CompanyName", "AddressLine1", "AddressLine2",
+            "AddressLine3", "AddressLine4", "AddressLine5", "Town", "County", "Postcode" };
+
+        /// <summary>
+        /// The company name, address lines, town, county and postcode that are filled, one to a
+        /// line, as in Address.
+        /// </summary>
+        [NotMapped]
+        public string FullAddress
+        {
+            get
+            {
+                string[] lines = { CompanyName, AddressLine1, AddressLine2, AddressLine3, AddressLine4,
+                                   AddressLine5, Town, County, Postcode };
+                return String.Join(Environment.NewLine, Array.FindAll(lines, l => !String.IsNullOrWhiteSpace(l)));
+            }
+        }
+
         #region INotifyPropertyChanged Members
 
         public event PropertyChangedEventHandler PropertyChanged;
@@ -547,6 +575,8 @@ namespace Teltebex.PalSist.Business.Model
             {
                 HasChanges = true;
                 PropertyChanged(this, new PropertyChangedEventArgs(info));
+                if (Array.IndexOf(FullAddressParts, info) >= 0)
+                    PropertyChanged(this, new PropertyChangedEventArgs("FullAddress"));
             }
         }
         #endregion

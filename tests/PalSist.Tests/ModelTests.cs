@@ -169,5 +169,20 @@ namespace PalSist.Tests
             user.ValidateConfirm = true;
             Assert.Equal("Passwords do not match.", user["ConfirmPassword"]);
         }
+
+        [Fact]
+        public void AddressAndCompanyRaiseFullAddressWhenAPartChanges()
+        {
+            var raised = new System.Collections.Generic.List<string>();
+            var address = new Address();
+            var company = new Company();
+            address.PropertyChanged += (s, e) => raised.Add("Address." + e.PropertyName);
+            company.PropertyChanged += (s, e) => raised.Add("Company." + e.PropertyName);
+            address.Town = "Rugby";
+            address.Contact = "Ann";
+            company.Postcode = "CV21 1AA";
+            Assert.Equal(new[] { "Address.Town", "Address.FullAddress", "Address.Contact", "Company.Postcode", "Company.FullAddress" }, raised);
+            Assert.Equal("Rugby", address.FullAddress);
+        }
     }
 }

@@ -2196,7 +2196,8 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
             {
 				System.Xml.Serialization.XmlSerializer serializer = new System.Xml.Serialization.XmlSerializer(typeof(System.Collections.ObjectModel.ObservableCollection<AutoCompleteEntry>));
 				// StreamWriter replaces the whole file each time, so every save writes the full
-				// current list.
+				// current list. The PalSist folder is made first on a new machine.
+				Directory.CreateDirectory(System.IO.Path.GetDirectoryName(file));
 				using (System.IO.StreamWriter writer = new
 					System.IO.StreamWriter(file))
 				{
