@@ -244,6 +244,8 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
         {
             consignment = (Consignment)trailerArrivesWizardPage3.userControl.dataGridConsignments.SelectedItem;
             consignment.Manifest = manifest;
+            // It is in the manifest, so its number is not checked as a new one's.
+            consignment.IsAdded = true;
             _mainLauncherForm.FrmManifest.Navigate(trailerArrivesWizardPage4);
         }
 
@@ -346,8 +348,6 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
             {
                 consignment.Collection = accountAddress;
                 addressHelper(trailerArrivesWizardPage4.collectionAddress, consignment.Collection, AddressType.CollectionAddress);
-                trailerArrivesWizardPage4.collectionAddress.EditAddress(false);
-                trailerArrivesWizardPage4.collectionAddress.EditContact(false);
             }
         }
 
@@ -360,7 +360,6 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
             {
                 consignment.Collection = new Address();
                 addressHelper(trailerArrivesWizardPage4.collectionAddress, consignment.Collection, AddressType.CollectionAddress);
-                trailerArrivesWizardPage4.collectionAddress.EditContact(true);
             }
         }
 
@@ -376,6 +375,16 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
             addresses.cboCountryList.Tag = "NoChange";
             addresses.DataContext = address;
             addresses.cboCountryList.Tag = null;
+
+            // Page 4 has no search: its addresses are typed and edited as AccountsPage's Edit
+            // opens them, except the account's own address, which stays locked.
+            bool edit = address.AddressType != (short)AddressType.AccountAddress;
+            if (edit)
+                addresses.addressFullEdit();
+            else
+                addresses.addressCancelEdit();
+            addresses.postcode.IsEnabled = edit;
+            addresses.EditContact(edit);
         }
         #endregion
 
