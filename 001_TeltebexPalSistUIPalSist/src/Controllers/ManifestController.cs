@@ -546,6 +546,9 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
                     removePalletHelper();
                     cvpd.Source = newConsignment.Pallets;
                     palletDetailsPage.DataContext = newConsignment;
+                    // In Add Mode the entry boxes take the consignment's new pallet, started here.
+                    if (palletDetailsPage.rbAddMode.IsChecked == true)
+                        palletDetailsPage.palletDetailsUserControl.AddPallet(newConsignment);
                     
                     // The consignment needs its manifest for the cheque fee calculation; the same
                     // three values are set again on page 6 since that page can be reached without

@@ -290,14 +290,18 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
         }
 
         /// <summary>
-        /// CanExecute defaults to false, so the empty pallet and parcel cases leave Add disabled on
-        /// those tabs even though cmdAdd_Executed handles them.
+        /// Add is possible while no add or edit is in progress; pallets and parcels allow it on an
+        /// empty list, for the first definition.
         /// </summary>
         private void cmdAdd_CanExecute(object sender, CanExecuteRoutedEventArgs e) {
             switch (this.preferenceTabs.SelectedIndex) {
                 case 4:
+                    e.CanExecute = this.palletsView.IsAddingNew == false &&
+                        this.palletDefinition.IsEditingRow == false;
                     break;
                 case 5:
+                    e.CanExecute = this.parcelsView.IsAddingNew == false &&
+                        this.parcelDefinition.IsEditingRow == false;
                     break;
                 case 6:
                     // Requires a current item, so Add stays disabled while the surcharge or user
@@ -434,14 +438,22 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
         }
 
         /// <summary>
-        /// Only the surcharge tab enables Edit here; the other tabs leave CanExecute at its default
-        /// of false.
+        /// The pallet, parcel and surcharge tabs enable Edit here; the users tab leaves CanExecute
+        /// at its default of false.
         /// </summary>
         private void cmdEdit_CanExecute(object sender, CanExecuteRoutedEventArgs e) {
             switch (this.preferenceTabs.SelectedIndex) {
                 case 4:
+                    e.CanExecute = this.palletsView.CurrentItem != null &&
+                        ((ConItemDef)this.palletsView.CurrentItem).ConItemDefID > 0 &&
+                        this.palletsView.IsAddingNew == false &&
+                        this.palletDefinition.IsEditingRow == false;
                     break;
                 case 5:
+                    e.CanExecute = this.parcelsView.CurrentItem != null &&
+                        ((ConItemDef)this.parcelsView.CurrentItem).ConItemDefID > 0 &&
+                        this.parcelsView.IsAddingNew == false &&
+                        this.parcelDefinition.IsEditingRow == false;
                     break;
                 case 6:
                     // An ID of 0 or below marks a record not yet saved, so it cannot be edited.
@@ -478,14 +490,17 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
         }
 
         /// <summary>
-        /// Revert is only possible while an add or an edit is in progress; pallets and parcels
-        /// leave it disabled.
+        /// Revert is only possible while an add or an edit is in progress.
         /// </summary>
         private void cmdRevert_CanExecute(object sender, CanExecuteRoutedEventArgs e) {
             switch (this.preferenceTabs.SelectedIndex) {
                 case 4:
+                    e.CanExecute = this.palletsView.IsAddingNew ||
+                        this.palletDefinition.IsEditingRow;
                     break;
                 case 5:
+                    e.CanExecute = this.parcelsView.IsAddingNew ||
+                        this.parcelDefinition.IsEditingRow;
                     break;
                 case 6:
                     e.CanExecute = this.serviceSurchargesView.IsAddingNew ||
@@ -505,19 +520,21 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
         }
 
         /// <summary>
-        /// On the pallet and parcel tabs the if bodies are empty, so CanExecute stays false there;
-        /// Save_Helper is still called.
+        /// On the pallet and parcel tabs Save is enabled when a row is selected and Save_Helper
+        /// passes.
         /// </summary>
         private void cmdSave_CanExecute(object sender, CanExecuteRoutedEventArgs e) {
             switch (this.preferenceTabs.SelectedIndex) {
                 case 4:
 
                     if (this.palletDefinition.dataGridConItemDef.SelectedIndex != -1 && this.palletDefEdit.Save_Helper()) {
+                        e.CanExecute = true;
                     }
                     break;
                 case 5:
 
                     if (this.parcelDefinition.dataGridConItemDef.SelectedIndex != -1 && this.parcelDefEdit.Save_Helper()) {
+                        e.CanExecute = true;
                     }
                     break;
                 case 6:
@@ -726,13 +743,23 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
 
         /// <summary>
         /// Delete marks a record; deleting is disabled for surcharge IDs 12 or below and for user
-        /// IDs 1 or below. Pallets and parcels leave it disabled.
+        /// IDs 1 or below.
         /// </summary>
         private void cmdDelete_CanExecute(object sender, CanExecuteRoutedEventArgs e) {
             switch (this.preferenceTabs.SelectedIndex) {
                 case 4:
+                    e.CanExecute =
+                        this.palletDefinition.dataGridConItemDef.SelectedIndex != -1 &&
+                        this.palletsView.IsAddingNew == false &&
+                        this.palletDefinition.IsEditingRow == false &&
+                        ((ConItemDef)this.palletDefinition.dataGridConItemDef.SelectedItem).IsDeleted == false;
                     break;
                 case 5:
+                    e.CanExecute =
+                        this.parcelDefinition.dataGridConItemDef.SelectedIndex != -1 &&
+                        this.parcelsView.IsAddingNew == false &&
+                        this.parcelDefinition.IsEditingRow == false &&
+                        ((ConItemDef)this.parcelDefinition.dataGridConItemDef.SelectedItem).IsDeleted == false;
                     break;
                 case 6:
                     e.CanExecute = 
