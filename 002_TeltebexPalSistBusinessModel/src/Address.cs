@@ -341,9 +341,10 @@ namespace Teltebex.PalSist.Business.Model
         public bool HasChanges { get; set; }
 
         /// <summary>
-        /// The properties that FullAddress is made of: a change of one is a change of FullAddress.
+        /// The properties that FullAddress is made of, here and in Company: a change of one is a
+        /// change of FullAddress.
         /// </summary>
-        private static readonly string[] FullAddressParts = { "CompanyName", "AddressLine1", "AddressLine2",
+        internal static readonly string[] FullAddressParts = { "CompanyName", "AddressLine1", "AddressLine2",
             "AddressLine3", "AddressLine4", "AddressLine5", "Town", "County", "Postcode" };
 
         /// <summary>

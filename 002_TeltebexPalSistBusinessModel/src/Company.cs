@@ -541,12 +541,6 @@ namespace Teltebex.PalSist.Business.Model
         public bool HasChanges { get; set; }
 
         /// <summary>
-        /// The properties that FullAddress is made of: a change of one is a change of FullAddress.
-        /// </summary>
-        private static readonly string[] FullAddressParts = { "CompanyName", "AddressLine1", "AddressLine2",
-            "AddressLine3", "AddressLine4", "AddressLine5", "Town", "County", "Postcode" };
-
-        /// <summary>
         /// The company name, address lines, town, county and postcode that are filled, one to a
         /// line, as in Address.
         /// </summary>
@@ -575,7 +569,7 @@ namespace Teltebex.PalSist.Business.Model
             {
                 HasChanges = true;
                 PropertyChanged(this, new PropertyChangedEventArgs(info));
-                if (Array.IndexOf(FullAddressParts, info) >= 0)
+                if (Array.IndexOf(Address.FullAddressParts, info) >= 0)
                     PropertyChanged(this, new PropertyChangedEventArgs("FullAddress"));
             }
         }
