@@ -1001,7 +1001,7 @@ namespace Teltebex.PalSist.Business.Model
             return result;
         }
 
-        public static string WeightError(short weight, short lifts, short full, short half, short quarter, bool hideInitialError)
+        public static string WeightError(int weight, short lifts, short full, short half, short quarter, bool hideInitialError)
         {
             // Reports at most one message, checked in this order: zero weight, then the per-pallet
             // allowance, then the overall cap. The per-pallet check runs only when pallets are

@@ -283,35 +283,35 @@ namespace Teltebex.PalSist.Business.Model
         public bool HasChanges { get; set; }
 
         /// <summary>
-        /// Repeated BeginEdit calls within one edit are ignored. A snapshot is taken only when
-        /// backupData exists, and backupData is created only by EndEdit.
+        /// Repeated BeginEdit calls within one edit are ignored. The first edit creates the
+        /// backup that each BeginEdit fills with a snapshot.
         /// </summary>
         void IEditableObject.BeginEdit()
         {
             if (!inTxn)
             {
-                if (backupData != null)
-                {
-                    backupData.quantityValue = quantityValue;
-                    backupData.weightValue = weightValue;
-                    backupData.loadingMetreValue = loadingMetreValue;
-                    backupData.lengthValue = lengthValue;
-                    backupData.widthValue = widthValue;
-                    backupData.heightValue = heightValue;
-                    backupData.notesValue = notesValue;
-                    backupData.weightPerPalletValue = weightPerPalletValue;
-                    backupData.fullValue = fullValue;
-                    backupData.halfValue = halfValue;
-                    backupData.quarterValue = quarterValue;
-                    backupData.ConItemDefID = this.ConItemDefID;
-                    backupData.ConItemDef = this.ConItemDef;
-                }
+                if (backupData == null)
+                    backupData = new Pallet();
+                backupData.quantityValue = quantityValue;
+                backupData.weightValue = weightValue;
+                backupData.loadingMetreValue = loadingMetreValue;
+                backupData.lengthValue = lengthValue;
+                backupData.widthValue = widthValue;
+                backupData.heightValue = heightValue;
+                backupData.notesValue = notesValue;
+                backupData.weightPerPalletValue = weightPerPalletValue;
+                backupData.fullValue = fullValue;
+                backupData.halfValue = halfValue;
+                backupData.quarterValue = quarterValue;
+                backupData.ConItemDefID = this.ConItemDefID;
+                backupData.ConItemDef = this.ConItemDef;
                 inTxn = true;
             }
         }
         /// <summary>
-        /// Fields are restored directly, so no change events fire for them and calculatePallets
-        /// does not run. Only ConItemDefID and ConItemDef go through their setters.
+        /// The measured values go back through their setters, so their change events fire and
+        /// the counts and the consignment totals are worked out again; the derived values are
+        /// then restored directly.
         /// </summary>
         void IEditableObject.CancelEdit()
         {
@@ -319,13 +319,13 @@ namespace Teltebex.PalSist.Business.Model
             {
                 if (backupData != null)
                 {
-                    quantityValue = backupData.quantityValue;
-                    weightValue = backupData.weightValue;
-                    loadingMetreValue = backupData.loadingMetreValue;
-                    lengthValue = backupData.lengthValue;
-                    widthValue = backupData.widthValue;
-                    heightValue = backupData.heightValue;
-                    notesValue = backupData.notesValue;
+                    Quantity = backupData.quantityValue;
+                    Weight = backupData.weightValue;
+                    LoadingMetre = backupData.loadingMetreValue;
+                    Length = backupData.lengthValue;
+                    Width = backupData.widthValue;
+                    Height = backupData.heightValue;
+                    Notes = backupData.notesValue;
                     weightPerPalletValue = backupData.weightPerPalletValue;
                     fullValue = backupData.fullValue;
                     halfValue = backupData.halfValue;
@@ -371,14 +371,14 @@ namespace Teltebex.PalSist.Business.Model
                     else if (!IsNew && !Object.Equals(Consignment, null)) //we don't want to display this error every time that we valide
                         errorStatement += Consignment.LiftsError(Consignment.Lifts,Consignment.HideInitialErrors);
                 }
-                // Convert.ToInt16 rounds ties to the nearest even number, so a weight of 2.5 is
-                // checked as 2, and it throws OverflowException above 32767.
+                // Convert.ToInt32 rounds ties to the nearest even number, so a weight of 2.5 is
+                // checked as 2.
                 if (propertyName == String.Empty || propertyName == "Weight")
                 {
                     if (Weight == 0)
                         errorStatement += String.Format("Cannot be zero.{0}", System.Environment.NewLine);
                     else if (!Object.Equals(Consignment, null))
-                        errorStatement += Consignment.WeightError(Convert.ToInt16(Weight), Quantity, Full, Half, Quarter, Consignment.HideInitialErrors);
+                        errorStatement += Consignment.WeightError(Convert.ToInt32(Weight), Quantity, Full, Half, Quarter, Consignment.HideInitialErrors);
                         
                 }
                 // The width check sits under both Length and Width, so the message shows on
@@ -608,9 +608,9 @@ namespace Teltebex.PalSist.Business.Model
             }
 
             // A positive loading metre overrides all the stages above. The count per size becomes
-            // the per-pallet weight band times the number of 0.4 steps the loading metre covers.
-            // Example: quantity 2, weight 400 and loading metre 1.0 give 200 each, so quarter, and
-            // 2 steps, so Quarter = 4.
+            // the per-pallet weight band times the number of 0.4 steps each pallet's share of the
+            // loading metre covers. Example: quantity 10, weight 400 and loading metre 4.0 give 40
+            // each, so quarter, and 0.4 each, so 1 step and Quarter = 10.
             if (loadingMetreValue > 0.0 && quantityValue > 0)
             {
                 quarterTypeValue = 0; halfTypeValue = 0; fullTypeValue = 0;
@@ -636,77 +636,77 @@ namespace Teltebex.PalSist.Business.Model
 
                 #region Quantity Adjusting
 
-                // Each band is 0.4 wide, and anything below 0.4 counts as one step. From 13.2
-                // upward no band matches, tempQuantityValue stays 0 and all three counts become
-                // zero. The counts are also zero when the weight per pallet is above 1200.
-                if (loadingMetreValue < 0.4)
+                // Each band is 0.4 wide, and anything below 0.4 counts as one step. From 13.2 per
+                // pallet upward no band matches, tempQuantityValue stays 0 and all three counts
+                // become zero. The counts are also zero when the weight per pallet is above 1200.
+                if (loadingMetrePerPallet < 0.4)
                 {
                     loadingMetrePerPallet = 0.4;
                     tempQuantityValue = 1;
                 }
-                else if (loadingMetreValue < 0.8)
+                else if (loadingMetrePerPallet < 0.8)
                     tempQuantityValue = 1;
-                else if (loadingMetreValue < 1.2)
+                else if (loadingMetrePerPallet < 1.2)
                     tempQuantityValue = 2;
-                else if (loadingMetreValue < 1.6)
+                else if (loadingMetrePerPallet < 1.6)
                     tempQuantityValue = 3;
-                else if (loadingMetreValue < 2.0)
+                else if (loadingMetrePerPallet < 2.0)
                     tempQuantityValue = 4;
-                else if (loadingMetreValue < 2.4)
+                else if (loadingMetrePerPallet < 2.4)
                     tempQuantityValue = 5;
-                else if (loadingMetreValue < 2.8)
+                else if (loadingMetrePerPallet < 2.8)
                     tempQuantityValue = 6;
-                else if (loadingMetreValue < 3.2)
+                else if (loadingMetrePerPallet < 3.2)
                     tempQuantityValue = 7;
-                else if (loadingMetreValue < 3.6)
+                else if (loadingMetrePerPallet < 3.6)
                     tempQuantityValue = 8;
-                else if (loadingMetreValue < 4.0)
+                else if (loadingMetrePerPallet < 4.0)
                     tempQuantityValue = 9;
-                else if (loadingMetreValue < 4.4)
+                else if (loadingMetrePerPallet < 4.4)
                     tempQuantityValue = 10;
-                else if (loadingMetreValue < 4.8)
+                else if (loadingMetrePerPallet < 4.8)
                     tempQuantityValue = 11;
-                else if (loadingMetreValue < 5.2)
+                else if (loadingMetrePerPallet < 5.2)
                     tempQuantityValue = 12;
-                else if (loadingMetreValue < 5.6)
+                else if (loadingMetrePerPallet < 5.6)
                     tempQuantityValue = 13;
-                else if (loadingMetreValue < 6.0)
+                else if (loadingMetrePerPallet < 6.0)
                     tempQuantityValue = 14;
-                else if (loadingMetreValue < 6.4)
+                else if (loadingMetrePerPallet < 6.4)
                     tempQuantityValue = 15;
-                else if (loadingMetreValue < 6.8)
+                else if (loadingMetrePerPallet < 6.8)
                     tempQuantityValue = 16;
-                else if (loadingMetreValue < 7.2)
+                else if (loadingMetrePerPallet < 7.2)
                     tempQuantityValue = 17;
-                else if (loadingMetreValue < 7.6)
+                else if (loadingMetrePerPallet < 7.6)
                     tempQuantityValue = 18;
-                else if (loadingMetreValue < 8.0)
+                else if (loadingMetrePerPallet < 8.0)
                     tempQuantityValue = 19;
-                else if (loadingMetreValue < 8.4)
+                else if (loadingMetrePerPallet < 8.4)
                     tempQuantityValue = 20;
-                else if (loadingMetreValue < 8.8)
+                else if (loadingMetrePerPallet < 8.8)
                     tempQuantityValue = 21;
-                else if (loadingMetreValue < 9.2)
+                else if (loadingMetrePerPallet < 9.2)
                     tempQuantityValue = 22;
-                else if (loadingMetreValue < 9.6)
+                else if (loadingMetrePerPallet < 9.6)
                     tempQuantityValue = 23;
-                else if (loadingMetreValue < 10.0)
+                else if (loadingMetrePerPallet < 10.0)
                     tempQuantityValue = 24;
-                else if (loadingMetreValue < 10.4)
+                else if (loadingMetrePerPallet < 10.4)
                     tempQuantityValue = 25;
-                else if (loadingMetreValue < 10.8)
+                else if (loadingMetrePerPallet < 10.8)
                     tempQuantityValue = 26;
-                else if (loadingMetreValue < 11.2)
+                else if (loadingMetrePerPallet < 11.2)
                     tempQuantityValue = 27;
-                else if (loadingMetreValue < 11.6)
+                else if (loadingMetrePerPallet < 11.6)
                     tempQuantityValue = 28;
-                else if (loadingMetreValue < 12.0)
+                else if (loadingMetrePerPallet < 12.0)
                     tempQuantityValue = 29;
-                else if (loadingMetreValue < 12.4)
+                else if (loadingMetrePerPallet < 12.4)
                     tempQuantityValue = 30;
-                else if (loadingMetreValue < 12.8)
+                else if (loadingMetrePerPallet < 12.8)
                     tempQuantityValue = 31;
-                else if (loadingMetreValue < 13.2)
+                else if (loadingMetrePerPallet < 13.2)
                     tempQuantityValue = 32;
                 #endregion
 

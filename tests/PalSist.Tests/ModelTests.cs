@@ -101,9 +101,10 @@ namespace PalSist.Tests
             Assert.Equal(4, pallet.Quarter);
             Assert.Equal(0, pallet.Half + pallet.Full);
 
-            var loading = new Pallet { Quantity = 2, Weight = 400 };
-            loading.LoadingMetre = 1.0;
-            Assert.Equal(4, loading.Quarter);
+            // 4.0 loading metre over 10 pallets is 0.4 each: one step a pallet.
+            var loading = new Pallet { Quantity = 10, Weight = 400 };
+            loading.LoadingMetre = 4.0;
+            Assert.Equal(10, loading.Quarter);
 
             var consignment = new Consignment();
             var onConsignment = new Pallet { Consignment = consignment };
@@ -112,6 +113,20 @@ namespace PalSist.Tests
             Assert.Equal(1, consignment.Full);
             Assert.Equal(700, consignment.Weight);
             Assert.Equal(1, consignment.Lifts);
+
+            // A cancelled first edit puts the pallet and the consignment totals back.
+            System.ComponentModel.IEditableObject editable = onConsignment;
+            editable.BeginEdit();
+            onConsignment.Quantity = 2;
+            onConsignment.Weight = 1500;
+            editable.CancelEdit();
+            Assert.Equal(700, onConsignment.Weight);
+            Assert.Equal(700, consignment.Weight);
+            Assert.Equal(1, consignment.Lifts);
+
+            // A line heavier than a short holds is reported, not thrown.
+            var heavy = new Pallet { Consignment = consignment, Quantity = 30, Weight = 36000 };
+            Assert.Equal("Weight limit exceeded.", heavy["Weight"]);
         }
 
         [Fact]

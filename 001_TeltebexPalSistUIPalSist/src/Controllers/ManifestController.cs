@@ -1177,7 +1177,7 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
                 // A pallet fails if quantity, weight, length or width is zero, if its weight check
                 // returns an error, or if its length is shorter than its width; Convert.ToInt16
                 // throws when the weight is above 32767.
-                if (p.Quantity == 0 || p.Weight == 0 || p.Length == 0 || p.Width == 0 || !string.IsNullOrEmpty(Consignment.WeightError(Convert.ToInt16(p.Weight), p.Quantity, p.Full, p.Half, p.Quarter, Settings.Default.HideInitialErrors)) || (p.Length < p.Width))
+                if (p.Quantity == 0 || p.Weight == 0 || p.Length == 0 || p.Width == 0 || !string.IsNullOrEmpty(Consignment.WeightError(Convert.ToInt32(p.Weight), p.Quantity, p.Full, p.Half, p.Quarter, Settings.Default.HideInitialErrors)) || (p.Length < p.Width))
                 {
                     toReturn = false;
                     break;
