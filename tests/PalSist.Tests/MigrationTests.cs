@@ -171,6 +171,8 @@ namespace PalSist.Tests
                     else if (operation is CreateIndexOperation index)
                         foreach (var name in index.Columns)
                             column(Table(index.Table), name);
+                    else if (operation is SqlOperation sql && sql.Sql.Contains("N'Romania'"))
+                        Assert.EndsWith("N'+40')", sql.Sql);
                 }
             }
 

@@ -35,7 +35,12 @@ namespace PalSist.Tests
             public void ReaderExecuting(DbCommand c, DbCommandInterceptionContext<DbDataReader> i)
             {
                 var table = new DataTable();
-                if (c.CommandText.StartsWith("SELECT"))
+                if (c.CommandText.Contains("SYS.SEQUENCES"))
+                {
+                    table.Columns.Add("name");
+                    table.Rows.Add("T99");
+                }
+                else if (c.CommandText.StartsWith("SELECT"))
                 {
                     foreach (var column in new[] { "ConsignmentID", "CollectionAddressID", "DeliveryAddressID" })
                         table.Columns.Add(column, typeof(int));
@@ -79,33 +84,53 @@ namespace PalSist.Tests
             public void ScalarExecuted(DbCommand c, DbCommandInterceptionContext<object> i) { }
         }
 
-        [Fact]
-        public void StoredManifestSavesAndAMovedConsignmentKeepsItsNewAddress()
+        private static List<string> Run(System.Func<int> save)
         {
             System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(MigrationTests).TypeHandle);
-            var manifest = new Manifest { ManifestID = 3, AccountID = 1, TrailerID = "T1", Completed = true };
-            manifest.Consignments.Add(new Consignment { ConsignmentID = 7, ManifestID = 3, Number = "C7", ServiceSurchargeID = 1,
-                                                        Collection = new Address { AddressID = 5, CountryID = 28 }, Delivery = new Address { AddressID = 6, CountryID = 28 } });
-            manifest.Consignments.Add(new Consignment { ConsignmentID = 8, ManifestID = 3, Number = "C8", ServiceSurchargeID = 1,
-                                                        Collection = new Address { CountryID = 28 }, Delivery = new Address { AddressID = 6, CountryID = 28 } });
             var database = new FakeDatabase();
             DbInterception.Add(database);
             try
             {
                 using (new TransactionScope())
-                    Assert.Equal(3, new SqlManifestRepository(new PalSistContext()).Save(manifest));
+                    save();
             }
             finally
             {
                 DbInterception.Remove(database);
             }
+            return database.Commands;
+        }
 
-            Assert.Contains(database.Commands, c => c.StartsWith("UPDATE [dbo].[Manifests]"));
-            Assert.Contains(database.Commands, c => c.StartsWith("INSERT [dbo].[Addresses]"));
-            string moved = database.Commands.Single(c => c.Contains("@0=C8"));
+        [Fact]
+        public void NewAccountUpdatesAnAddressThatAlreadyExists()
+        {
+            var account = new Account { Code = "AV1", Name = "Avon" };
+            account.Addresses.Add(new Address { AddressID = 5, HasChanges = true, Country = new Country { CountryID = 28 } });
+
+            var commands = Run(() => new SqlAccountRepository(new PalSistContext()).Save(account));
+            Assert.Contains(commands, c => c.StartsWith("INSERT [dbo].[Accounts]"));
+            Assert.Contains(commands, c => c.StartsWith("UPDATE [dbo].[Addresses]"));
+            Assert.DoesNotContain(commands, c => c.StartsWith("INSERT [dbo].[Addresses]") || c.StartsWith("INSERT [dbo].[Country]"));
+        }
+
+        [Fact]
+        public void StoredManifestSavesAndAMovedConsignmentKeepsItsNewAddress()
+        {
+            var manifest = new Manifest { ManifestID = 3, AccountID = 1, TrailerID = "T1", Completed = true };
+            manifest.Consignments.Add(new Consignment { ConsignmentID = 7, ManifestID = 3, Number = "C7", ServiceSurchargeID = 1,
+                                                        Collection = new Address { AddressID = 5, CountryID = 28 }, Delivery = new Address { AddressID = 6, CountryID = 28 } });
+            manifest.Consignments.Add(new Consignment { ConsignmentID = 8, ManifestID = 3, Number = "C8", ServiceSurchargeID = 1,
+                                                        Collection = new Address { CountryID = 28 }, Delivery = new Address { AddressID = 6, CountryID = 28 } });
+            int saved = 0;
+            var commands = Run(() => saved = new SqlManifestRepository(new PalSistContext()).Save(manifest));
+            Assert.Equal(3, saved);
+
+            Assert.Contains(commands, c => c.StartsWith("UPDATE [dbo].[Manifests]"));
+            Assert.Contains(commands, c => c.StartsWith("INSERT [dbo].[Addresses]"));
+            string moved = commands.Single(c => c.Contains("@0=C8"));
             Assert.Contains("[CollectionAddressID] = @38\nWHERE (([ConsignmentID] = @39) AND ([CollectionAddressID] = @40))", moved);
             Assert.EndsWith("@38=99,@39=8,@40=5", moved);
-            Assert.DoesNotContain("AddressID", database.Commands.Single(c => c.Contains("@0=C7")));
+            Assert.DoesNotContain("AddressID", commands.Single(c => c.Contains("@0=C7")));
         }
     }
 }

@@ -47,7 +47,7 @@ namespace Teltebex.PalSist.Data.DataAccess
                 context.Country.Add(new Country {CountryID = 19, Description = "Netherlands",         ISO2 = "NL",  ISO3 = "NLD",  Mask = "+31 999 000000",          DefaultCode = "+31"});
                 context.Country.Add(new Country {CountryID = 20, Description = "Poland",         ISO2 = "PL",  ISO3 = "POL",  Mask = "+48 009 000000",          DefaultCode = "+48"});
                 context.Country.Add(new Country {CountryID = 21, Description = "Portugal",         ISO2 = "PT",  ISO3 = "PRT",  Mask = "+351 099 000000",         DefaultCode = "+351"});
-                context.Country.Add(new Country {CountryID = 22, Description = "Romania",         ISO2 = "RO",  ISO3 = "ROU",  Mask = "+32 0009 000000",         DefaultCode = "+32"});
+                context.Country.Add(new Country {CountryID = 22, Description = "Romania",         ISO2 = "RO",  ISO3 = "ROU",  Mask = "+4\\0 0009 000000",       DefaultCode = "+40"});
                 context.Country.Add(new Country {CountryID = 23, Description = "Slovakia",         ISO2 = "SK",  ISO3 = "SVK",  Mask = "+421 09 000000",          DefaultCode = "+421"});
                 context.Country.Add(new Country {CountryID = 24, Description = "Slovenia",         ISO2 = "SI",  ISO3 = "SVN",  Mask = "+386 0 000000",           DefaultCode = "+386"});
                 context.Country.Add(new Country {CountryID = 25, Description = "Spain",         ISO2 = "ES",  ISO3 = "ESP",  Mask = "+34 009 000000",          DefaultCode = "+34"});

@@ -254,7 +254,7 @@ namespace Teltebex.PalSist.Data.Migrations
             Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Netherlands', N'NL', N'NLD', N'+31 999 000000', N'+31')");
             Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Poland', N'PL', N'POL', N'+48 009 000000', N'+48')");
             Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Portugal', N'PT', N'PRT', N'+351 099 000000', N'+351')");
-            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Romania', N'RO', N'ROU', N'+32 0009 000000', N'+32')");
+            Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Romania', N'RO', N'ROU', N'+4\0 0009 000000', N'+40')");
             Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Slovakia', N'SK', N'SVK', N'+421 09 000000', N'+421')");
             Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Slovenia', N'SI', N'SVN', N'+386 0 000000', N'+386')");
             Sql(@"INSERT INTO [Country] ([Description], [ISO2], [ISO3], [Mask], [DefaultCode]) VALUES (N'Spain', N'ES', N'ESP', N'+34 009 000000', N'+34')");

@@ -208,7 +208,7 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
                     else
                     {
                         // Marking the graph Added also marks the addresses it reaches, so the loop
-                        // below resets the ones that already exist.
+                        // below resets the ones that already exist to an update.
                         dc.Entry(account).State = System.Data.Entity.EntityState.Added;
 
                         //Address Stuff
@@ -219,19 +219,17 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
                             //existing
                             if (add.AddressID != 0)
                             {
-                                Address address = dc.Addresses.Find(add.AddressID);
-                                dc.Entry(address).CurrentValues.SetValues(add);
+                                dc.Entry(add).State = System.Data.Entity.EntityState.Modified;
                             }
                             else
                             {
                                 //new
                                 dc.Entry(add).State = System.Data.Entity.EntityState.Added;
+                            }
 
-                                if (add.Country != null)
-                                {
-                                    dc.Entry(add.Country).State = System.Data.Entity.EntityState.Unchanged;
-                                }
-
+                            if (add.Country != null)
+                            {
+                                dc.Entry(add.Country).State = System.Data.Entity.EntityState.Unchanged;
                             }
                         }
 

@@ -56,11 +56,11 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
                     }
                 }
 
-                // Adds the resolved connection string to the error text to help diagnose
-                // connection failures.
+                // Adds the resolved server, without the connection string's credentials, to the
+                // error text to help diagnose connection failures.
                 CustomConnectionFactory cnFactory = new CustomConnectionFactory();
-                string connectionString = cnFactory.CreateConnection("Teltebex.PalSist.Data.DataAccess.PalSistContext").ConnectionString;
-                av_Error += Environment.NewLine + "Connection String: " + connectionString + Environment.NewLine;
+                string dataSource = cnFactory.CreateConnection("Teltebex.PalSist.Data.DataAccess.PalSistContext").DataSource;
+                av_Error += Environment.NewLine + "Server: " + dataSource + Environment.NewLine;
 
                 throw new NotImplementedException(av_Error);
 
