@@ -17,7 +17,7 @@ namespace Teltebex.PalSist.Business.Services
         /// <summary>
         /// Failures while building or sending the report are not swallowed. They reach the caller
         /// as a new exception whose message holds the failure's own message plus up to two inner
-        /// ones.
+        /// ones, with the failure itself as its inner exception.
         /// </summary>
         public static void SendError(Exception _ex)
         {
@@ -106,7 +106,7 @@ namespace Teltebex.PalSist.Business.Services
                         errormessage = errormessage + ex.InnerException.InnerException.Message + Environment.NewLine;
                     }
                 }
-                throw new NotImplementedException(errormessage);
+                throw new NotImplementedException(errormessage, ex);
             }
         }
     }

@@ -4,6 +4,7 @@ namespace Teltebex.PalSist.Business.Services
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Data;
+    using System.Globalization;
     using System.IO;
 
     using Teltebex.PalSist.Business.Model;
@@ -227,10 +228,9 @@ namespace Teltebex.PalSist.Business.Services
                       row["Delivery_Surcharge_Code"] = item.ServiceSurcharge.SurchargeCode;
                       row["Delivery_Service_Surcharge_ShortText"] = item.ServiceSurcharge.ShortText;
                       row["Delivery_Service_Surcharge_Text"] = item.ServiceSurcharge.Description;
-                      // In a custom format "/" stands for the current culture's date separator, so
-                      // the separator written follows the machine's culture. A null date gives an
-                      // empty cell.
-                      row["Delivery_Duedate"] = (item.DelDate == null) ? string.Empty : ((DateTime)item.DelDate).ToString("dd/MM/yyyy");
+                      // The invariant culture keeps "/" as the separator whatever the machine's
+                      // culture. A null date gives an empty cell.
+                      row["Delivery_Duedate"] = (item.DelDate == null) ? string.Empty : ((DateTime)item.DelDate).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture);
                       // This is the raw DelTime number. The second layout reads the same number as
                       // seconds after midnight.
                       row["Delivery_Duetime"] = item.DelTime.ToString();
@@ -380,8 +380,8 @@ namespace Teltebex.PalSist.Business.Services
                       // DelTime is read as seconds, so 37800 gives 10:30. Only the Hours component
                       // is used, so 90000 seconds (one day and one hour) prints as 01:00.
                       TimeSpan dTime = new TimeSpan(0, 0, item.DelTime);
-                      // Uses the same culture-dependent date separator as the first layout.
-                      row["DelDate"] = (item.DelDate == null) ? string.Empty : ((DateTime)item.DelDate).ToString("dd/MM/yyyy"); 
+                      // Uses the same fixed "/" separator as the first layout.
+                      row["DelDate"] = (item.DelDate == null) ? string.Empty : ((DateTime)item.DelDate).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture); 
                       // The match is exact and case-sensitive. These two codes always print 15:00
                       // whatever DelTime holds, and a null ServiceCode throws here.
                       if (item.ServiceSurcharge.ServiceCode.Equals("ND3PM", StringComparison.Ordinal) || item.ServiceSurcharge.ServiceCode.Equals("EC3PM", StringComparison.Ordinal))
@@ -441,7 +441,7 @@ namespace Teltebex.PalSist.Business.Services
 
         /// <summary>
         /// Joins two trimmed values with one space when both are non-empty. A result over 40
-        /// characters keeps the first 39, so 25 + 1 + 20 = 46 gives 39. A null in either argument
+        /// characters keeps the first 40, so 25 + 1 + 20 = 46 gives 40. A null in either argument
         /// throws on Trim.
         /// </summary>
         private string combineAddressFields(string linea, string lineb)
@@ -454,21 +454,21 @@ namespace Teltebex.PalSist.Business.Services
           Line += lineb.Trim();
           if (Line.Length > 40)
           {
-            return Line.Substring(0,39);
+            return Line.Substring(0,40);
           }
           return Line;
         }
 
     /// <summary>
-    /// Returns the trimmed value. When it is longer than length, the first length - 1 characters
-    /// are kept, so a 12-character value with length 8 gives 7. A null field is empty.
+    /// Returns the trimmed value. When it is longer than length, the first length characters
+    /// are kept, so a 12-character value with length 8 gives 8. A null field is empty.
     /// </summary>
     private string limitFieldSize(string field, int length)
     {
         field = field ?? String.Empty;
         if (field.Trim().Length > length)
         {
-            return field.Trim().Substring(0, length - 1);    
+            return field.Trim().Substring(0, length);    
         }
         return field.Trim();
     }

@@ -18,15 +18,17 @@ namespace Teltebex.PalSist.Business.Services
             try
             {
                 WebRequest wrq = WebRequest.Create(url);
-                WebResponse wrs = wrq.GetResponse();
-                StreamReader sr = new StreamReader(wrs.GetResponseStream());
-                string response = sr.ReadToEnd().Trim();
-                string[] parts = response.Split(':');
-                // Takes the text after the first colon, skips one character and cuts at '<'. For
-                // example "Name: abc<x" yields "abc".
-                string afterColon = parts[1].Substring(1);
-                string[] ipParts = afterColon.Split('<');
-                ip = ipParts[0];
+                using (WebResponse wrs = wrq.GetResponse())
+                using (StreamReader sr = new StreamReader(wrs.GetResponseStream()))
+                {
+                    string response = sr.ReadToEnd().Trim();
+                    string[] parts = response.Split(':');
+                    // Takes the text after the first colon, skips one character and cuts at '<'.
+                    // For example "Name: abc<x" yields "abc".
+                    string afterColon = parts[1].Substring(1);
+                    string[] ipParts = afterColon.Split('<');
+                    ip = ipParts[0];
+                }
             }
             catch
             {
