@@ -579,10 +579,11 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
         {
             EmailService emailService = new EmailService();
 
-            AddressService accountAddressService = new AddressService(true);
-            accountSentAddress = accountAddressService.GetAddress(sentManifest.AccountID, AddressType.Billing);
             try
             {
+                AddressService accountAddressService = new AddressService(true);
+                accountSentAddress = accountAddressService.GetAddress(sentManifest.AccountID, AddressType.Billing);
+
                 // Invoke blocks the worker until the UI thread has shown the wait message, so it
                 // appears before sending starts.
                 _mainLauncherForm.Dispatcher.Invoke(new System.Action(() => { MessageBoxHelper.ShowOk(_mainLauncherForm, "Please wait - sending email.", MessageBoxType.Information, 2000); }));
@@ -607,8 +608,8 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
             try
             {
                 // Success needs a non-empty returned path that exists on disk and no cancellation.
-                // sentEmail is static, so a path left from an earlier successful send would still
-                // pass if the call threw before assigning it.
+                // A failed look-up or send cancels the work, so a path left in the static
+                // sentEmail by an earlier send does not count.
                 if (!string.IsNullOrEmpty(sentEmail) && File.Exists(sentEmail) && !e.Cancelled)
                 {
                     _mainLauncherForm.Dispatcher.Invoke(new System.Action(() =>

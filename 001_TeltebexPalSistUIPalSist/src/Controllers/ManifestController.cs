@@ -703,11 +703,14 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
                     // the consignments as they stand now, and any consignment that no longer
                     // validates is dropped from the manifest before the preview is shown.
                     reportPreviewHelper();
-                    // fileSaved must be a full path here; if reportPreviewHelper removed every
-                    // consignment it never writes a file, and after CleanUpReportHelper fileSaved
-                    // is empty, which makes the Uri constructor throw.
-                    Uri toOpen = new Uri(fileSaved); 
-                    reportPreviewPage.reportPreview.Navigate(toOpen);
+                    // If reportPreviewHelper removed every consignment or the document failed, no
+                    // file was written and fileSaved is empty after CleanUpReportHelper, so there
+                    // is nothing to show.
+                    if (!string.IsNullOrEmpty(fileSaved))
+                    {
+                        Uri toOpen = new Uri(fileSaved); 
+                        reportPreviewPage.reportPreview.Navigate(toOpen);
+                    }
 
                     break;
             }

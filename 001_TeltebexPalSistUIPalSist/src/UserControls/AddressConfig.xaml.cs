@@ -382,7 +382,8 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
 
 			var country = (Country)this.cboCountryList.SelectedItem;
 
-			var dataGridAddressFinds = (List<AddressFind>)this.dgPostcodeList.ItemsSource;
+			// The grid may still hold a street or building list, which is not reused here.
+			var dataGridAddressFinds = this.dgPostcodeList.ItemsSource as List<AddressFind>;
 
 			// Local search needs at least 2 non-space characters. Shorter keys just empty the
 			// list.
@@ -1030,11 +1031,13 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
 
 			string dgPostcodeListKey = this.dgPostcodeList.Tag.ToString();
 
-			foreach (AddressFind addressFind in ((DataGrid)sender).Items)
+			foreach (object addressFind in ((DataGrid)sender).Items)
 			{
-				// Case-insensitive prefix match against StreetAddress. The first matching row in
-				// grid order is selected and scrolled into view, then the loop stops.
-				if (dgPostcodeListKey.ToUpper() == addressFind.StreetAddress.Substring(0, dgPostcodeListKey.Length).ToUpper())
+				// Case-insensitive prefix match against StreetAddress, which street and building
+				// rows (IntList) show too. The first matching row in grid order is selected and
+				// scrolled into view, then the loop stops.
+				string streetAddress = addressFind is AddressFind ? ((AddressFind)addressFind).StreetAddress : ((IntList)addressFind).StreetAddress;
+				if (streetAddress.StartsWith(dgPostcodeListKey, StringComparison.CurrentCultureIgnoreCase))
 				{
 					// Handled stops the grid's own text input from acting on the keystroke once a
 					// row has matched.
@@ -2218,9 +2221,8 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
 			FileInfo fileinfo;
 
 			long length = 0;
-			// Returns true for any non-empty file, even when deserialization throws. A present
-			// file is therefore never replaced by an empty one in populate. Returns false when the
-			// file is missing or zero length.
+			// Returns true when a non-empty file was read into the list. Returns false when the
+			// file is missing, zero length or can't be read, so populate starts an empty list.
 			if (File.Exists(file)) // is the file created yet?
             {
 				fileinfo = new FileInfo(file);
@@ -2245,7 +2247,7 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
                 {
 					Teltebex.PalSist.Business.Services.ErrorEmail.SendError(e);
                 }
-                return true;
+                return entries != null;
             }
             else
             {

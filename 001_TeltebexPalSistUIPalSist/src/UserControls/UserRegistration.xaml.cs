@@ -311,7 +311,7 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
         }
         public bool Save_Helper()
         {
-            var ret = !email.GetBindingExpression(TextBox.TextProperty).HasError && System.Text.RegularExpressions.Regex.IsMatch(email.Text, @"^([\w-\.'!#$%&*/=+?^{|}~]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$") && !string.IsNullOrEmpty(email.Text)
+            var ret = !email.GetBindingExpression(TextBox.TextProperty).HasError && System.Text.RegularExpressions.Regex.IsMatch(email.Text, @"^([\w-\.'!#$%&*/=+?^{|}~]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$") && !string.IsNullOrEmpty(email.Text)
               && !password.GetBindingExpression(PasswordBoxAssistant.BoundPassword).HasError && !string.IsNullOrEmpty(password.Password)
               && !confirmPassword.GetBindingExpression(PasswordBoxAssistant.BoundPassword).HasError && !firstName.GetBindingExpression(TextBox.TextProperty).HasError && !string.IsNullOrEmpty(firstName.Text) && !lastName.GetBindingExpression(TextBox.TextProperty).HasError
               && !string.IsNullOrEmpty(lastName.Text) && !passwordHint.GetBindingExpression(TextBox.TextProperty).HasError 

@@ -12,7 +12,7 @@ namespace Teltebex.PalSist.UI.PalSist.Validation
     /// </summary>
     public class EmailValidator : ValidationRule
     {
-        public const string EmailRegEx = @"^([\w-\.'!#$%&*/=+?^{|}~]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,4}|[0-9]{1,3})(\]?)$";
+        public const string EmailRegEx = @"^([\w-\.'!#$%&*/=+?^{|}~]+)@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.)|(([\w-]+\.)+))([a-zA-Z]{2,}|[0-9]{1,3})(\]?)$";
 
 
         /// <summary>
@@ -49,8 +49,9 @@ namespace Teltebex.PalSist.UI.PalSist.Validation
                     ValidationResult validationResult = null;
                     foreach (string e in emails)
                     {
-                        // Stops at the first bad entry and returns its message.
-                        validationResult = emailHelper(e);
+                        // Stops at the first bad entry and returns its message. The space after
+                        // each comma is not part of the address.
+                        validationResult = emailHelper(e.Trim());
                         if (!validationResult.IsValid)
                         {                           
                             break;

@@ -218,14 +218,17 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
 
                     if (tcpclient.Connected)
                     {
+                        // A server that accepts the connection but sends no greeting fails the
+                        // read after 10 seconds instead of holding the worker.
+                        tcpclient.ReceiveTimeout = 10000;
 
                         using (NetworkStream networkStream = tcpclient.GetStream())
                         using (var reader = new StreamReader(networkStream))
                         {
 
                             // ReadLine returns null if the server closes without a greeting, so
-                            // Contains then throws into the catch. A reply lacking "220" skips the
-                            // send and leaves valid false with no message.
+                            // Contains then throws into the catch. A reply lacking "220" is
+                            // reported through the catch with the server's reply.
                             string line = reader.ReadLine();
 
                             if (line.Contains("220"))
@@ -254,6 +257,8 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
 
                                 valid = true;
                             }
+                            else
+                                throw new InvalidOperationException(line);
                         }
                     }
                 }
@@ -307,7 +312,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
         /// </summary>
         private void btnImportFileLocate_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
+            using (System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog())
             {
                 dialog.ShowNewFolderButton = true;
                 dialog.Description = "Import CSV File Location From Sirius";
@@ -325,7 +330,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
         /// </summary>
         private void btnExportFileLocate_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
+            using (System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog())
             {
                 dialog.ShowNewFolderButton = true;
                 dialog.Description = "Export CSV File Location";
@@ -343,7 +348,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
         /// </summary>
         private void btnDOCFileLocate_Click(object sender, RoutedEventArgs e)
         {
-            System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog();
+            using (System.Windows.Forms.FolderBrowserDialog dialog = new System.Windows.Forms.FolderBrowserDialog())
             {
                 dialog.ShowNewFolderButton = true;
                 dialog.Description = "Completed Manifests File Location";
@@ -361,12 +366,13 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
         /// </summary>
         private void btnSMTPTest_Click(object sender, RoutedEventArgs e)
         {
+            // A click while an earlier test is still running is ignored.
+            if (bw.IsBusy)
+                return;
             // Clears the previous result so an earlier success cannot be reported for this run.
             valid = false;
             mainWindow = VisualTreeHelpers.FindAncestor<MainLauncherForm>(this);
             MessageBoxHelper.ShowOk(mainWindow, "Please wait while the SMTP information is verified.", MessageBoxType.Wait, 2000);
-            // RunWorkerAsync throws InvalidOperationException if the shared worker is still busy
-            // with an earlier test.
             bw.RunWorkerAsync();
         }
 

@@ -1629,6 +1629,8 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
                 bi3.EndInit();
             }
             catch (Exception ex) {
+                // A logo that can't be loaded shows no image rather than a half-built one.
+                bi3 = null;
                 ErrorEmail.SendError(ex);
             }
 

@@ -44,8 +44,6 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.InboundReceiptWizard
 
         private void manifest_Filter(object sender, System.Windows.Data.FilterEventArgs e)
         {
-            // With a date selected the account is dereferenced without a null check, so the date
-            // path assumes a DataContext is set.
             Business.Model.Account account = (Business.Model.Account)this.DataContext;
 
             Business.Model.Manifest manifest = e.Item as Business.Model.Manifest;
@@ -53,7 +51,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.InboundReceiptWizard
             // carry exactly that receipt date.
             if (receiptDate.SelectedDate != null)
             {
-                if (manifest != null && manifest.Receipt == receiptDate.SelectedDate && account.AccountID == manifest.AccountID)
+                if (manifest != null && account != null && manifest.Receipt == receiptDate.SelectedDate && account.AccountID == manifest.AccountID)
                     e.Accepted = true;
                 else
                     e.Accepted = false;

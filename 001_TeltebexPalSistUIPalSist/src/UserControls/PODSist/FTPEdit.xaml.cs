@@ -135,8 +135,9 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.PODSist
             // cleared.
             if (InternetGetConnectedState(out desc, 0))
             {
-                // start the background worker
-                bw.RunWorkerAsync();
+                // start the background worker, unless an earlier verification is still running
+                if (!bw.IsBusy)
+                    bw.RunWorkerAsync();
             }
             else
             {
@@ -152,6 +153,8 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.PODSist
 
             string urlToUse = string.Empty;
             string user = string.Empty;
+            string password = string.Empty;
+            int port = -1;
                         
             try
             {
@@ -160,21 +163,22 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.PODSist
                     // Controls belong to the UI thread, so their values are read through
                     // Dispatcher.Invoke from the worker.
                     urlToUse = ((cboFTPFileProtocol.SelectedItem == null || (FTPFileProtocol)cboFTPFileProtocol.SelectedItem != FTPFileProtocol.SFTP) ? @"ftp://" : @"ftps://") + fTPHostName.Text;
+                    port = portNumber.Value ?? -1;
                 };
                 Dispatcher.Invoke(action);
 
-                request = (FtpWebRequest)WebRequest.Create(new Uri(urlToUse));
+                // The port box's number is tested; an empty box leaves the protocol's default.
+                request = (FtpWebRequest)WebRequest.Create(new UriBuilder(urlToUse) { Port = port }.Uri);
                 //set the userid and password
 
                 Action userAction = () =>
                 {
                     user = fTPUserName.Text;
+                    password = fTPPassword.Password;
                 };
                 Dispatcher.Invoke(userAction);
 
-                // Password is read straight from the PasswordBox on the worker thread rather than
-                // through the dispatcher.
-                request.Credentials = new NetworkCredential(user, fTPPassword.Password);
+                request.Credentials = new NetworkCredential(user, password);
 
                 //set the connect to get list of files.
                 request.Method = WebRequestMethods.Ftp.ListDirectory;
@@ -243,12 +247,9 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.PODSist
             {
                 retVal = true;
             }
-            else
-            {
-                // The verified box is disabled only when inputs are missing and is not re-enabled
-                // here when they are complete.
-                fTPVerified.IsEnabled = retVal;
-            }
+
+            // The verified box is enabled only while the inputs are complete.
+            fTPVerified.IsEnabled = retVal;
 
             return retVal;
         }

@@ -112,13 +112,13 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.PODSist
                         MessageBoxHelper.ShowOk(mainWindow, "API Key is valid" + Environment.NewLine + Environment.NewLine + "Server Message: '" + _responseText + "'", MessageBoxType.Information);
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
                     // Any failure lands here, including a timeout or a non-success HTTP status,
-                    // which GetResponseAsync raises as an exception. Verified is left unchanged
-                    // and the panel is hidden.
-                    MessageBoxHelper.ShowOk(mainWindow, "API Key not valid", MessageBoxType.Information);
-                    this.Visibility = System.Windows.Visibility.Hidden;
+                    // which GetResponseAsync raises as an exception. Its message is shown,
+                    // Verified is cleared and the key stays open for another try.
+                    MessageBoxHelper.ShowOk(mainWindow, "API Key not valid" + Environment.NewLine + Environment.NewLine + ex.Message, MessageBoxType.Information);
+                    this.tMSAPIKeyVerified.IsChecked = false;
                 }
 
             }
