@@ -19,9 +19,8 @@ namespace Teltebex.PalSist.UI.PalSist.Converters
             if (enumObj != null)
             {
                 System.Reflection.FieldInfo fieldInfo = enumObj.GetType().GetField(enumObj.ToString());
-                // Reads only the first attribute. If that attribute is not a DescriptionAttribute,
-                // attrib is null and the next line throws.
-                object[] attribArray = fieldInfo.GetCustomAttributes(false);
+                // Reads the first DescriptionAttribute; a member without one gives an empty string.
+                object[] attribArray = fieldInfo.GetCustomAttributes(typeof(System.ComponentModel.DescriptionAttribute), false);
 
                 if (attribArray.Length == 0)
                 {

@@ -182,10 +182,10 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                     }
                 }
 
-                this.inhibitTextChange = true;
-
                 if (dgEmailAutoComplete.SelectedIndex != -1)
                 {
+                    // Only a text change made here skips the suggestion refresh.
+                    this.inhibitTextChange = true;
                     email.Text = (this.dgEmailAutoComplete.SelectedItem as User).Email;
                     email.Select(email.Text.ToString().Length, 0);
                 }

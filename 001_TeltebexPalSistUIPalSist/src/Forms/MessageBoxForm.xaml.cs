@@ -70,9 +70,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
 			{
 				dispatcherTimer = new DispatcherTimer();
 				dispatcherTimer.Tick += new EventHandler(dispatcherTimer_Tick);
-				// Whole seconds only: 2500 ms gives a 2 second interval, and anything under 1000
-				// gives zero.
-				dispatcherTimer.Interval = new TimeSpan(0, 0, timeout / 1000);
+				dispatcherTimer.Interval = TimeSpan.FromMilliseconds(timeout);
 				dispatcherTimer.Start();
 			}
 		}
@@ -123,6 +121,9 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
 
 		private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
+			// A box closed before its timeout stops the timer, so it can't tick on a closed box.
+			if (dispatcherTimer != null)
+				dispatcherTimer.Stop();
 			// Cancelling here and closing the hidden owner means closing this box, even via the
 			// title bar, also closes that owner.
 			if (Owner != null && Owner.Visibility == Visibility.Hidden)

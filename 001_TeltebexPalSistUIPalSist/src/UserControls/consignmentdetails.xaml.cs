@@ -316,7 +316,7 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls {
                             spinWeight.Background = Brushes.Yellow;
                             total.Background = Brushes.Yellow;
                             spinWeight.Tag = "Warning: Consignment weight per number of pallet lifts exceeded." + Environment.NewLine + spinWeightTag;
-                            total.Tag = "Warning: Consignment weight per number of pallet lifts exceeded." + Environment.NewLine + spinLiftsTag;
+                            total.Tag = "Warning: Consignment weight per number of pallet lifts exceeded." + Environment.NewLine + totalTag;
                         } else {
                             spinWeight.Background = Brushes.White;
                             total.Background = Brushes.White;
