@@ -16,7 +16,7 @@ namespace Teltebex.PalSist.Data.DataAccess
 
         public DbConnection CreateConnection(string nameOrConnectionString)
         {
-            var result = nameOrConnectionString.Split('.').Last().Replace("Context", string.Empty);
+            var databaseName = nameOrConnectionString.Split('.').Last().Replace("Context", string.Empty);
 
             if (ServerName == "(LocalDb)")
             {
@@ -26,7 +26,7 @@ namespace Teltebex.PalSist.Data.DataAccess
                 var sqlConnectionString = new SqlConnectionStringBuilder
                     {
                         DataSource = Path.Combine(ServerName, @"v11.0"),
-                        InitialCatalog = result,
+                        InitialCatalog = databaseName,
                         IntegratedSecurity = true,
                         MultipleActiveResultSets = true,
                         AttachDBFilename = path
@@ -38,7 +38,7 @@ namespace Teltebex.PalSist.Data.DataAccess
             var sqlConnectionStringNonlocalDB = new SqlConnectionStringBuilder
             {
                 DataSource = Path.Combine(ServerName, instanceName),
-                InitialCatalog = result,
+                InitialCatalog = databaseName,
                 IntegratedSecurity = false,
                 UserID = "PalSistUser",
                 Password = "<db-password>",

@@ -43,20 +43,20 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
             return dc.Accounts.AsNoTracking().Where(a => !a.IsDeleted).OrderBy(a => a.Name);
         }
 
-        public IQueryable<Account> GetAccounts(bool _lazy)
+        public IQueryable<Account> GetAccounts(bool lazyLoading)
         {
             // Remembers the context setting so it can be put back once the query has been built.
-            var _loading = dc.Configuration.LazyLoadingEnabled;
+            var previousLazyLoading = dc.Configuration.LazyLoadingEnabled;
             
-            dc.Configuration.LazyLoadingEnabled = _lazy;
+            dc.Configuration.LazyLoadingEnabled = lazyLoading;
 
-            var _query =  dc.Accounts.AsNoTracking().Where(a => !a.IsDeleted).OrderBy(a => a.Name);
+            var query = dc.Accounts.AsNoTracking().Where(a => !a.IsDeleted).OrderBy(a => a.Name);
 
             // The query is only built here, not run, so lazy loading during enumeration follows
-            // the restored setting and not _lazy.
-            dc.Configuration.LazyLoadingEnabled = _loading;
+            // the restored setting and not lazyLoading.
+            dc.Configuration.LazyLoadingEnabled = previousLazyLoading;
 
-            return _query;
+            return query;
         }
 
         /// <summary>
@@ -105,8 +105,8 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
 
                 // Taking the first value right away uses up the 0 the sequence starts with, so the
                 // first number handed out later is 1.
-                var query2 = "SELECT NEXT VALUE FOR [dbo].[T" + account.AccountID.ToString() + EscapeSequenceName(account.TrailerIDPrefix) + "]";
-                var last = dc.Database.SqlQuery<int>(query2).FirstOrDefault();
+                var nextValueQuery = "SELECT NEXT VALUE FOR [dbo].[T" + account.AccountID.ToString() + EscapeSequenceName(account.TrailerIDPrefix) + "]";
+                dc.Database.SqlQuery<int>(nextValueQuery).FirstOrDefault();
             }
             
         }
@@ -124,8 +124,8 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
                 var sql = "CREATE SEQUENCE [dbo].[C" + account.AccountID.ToString() + EscapeSequenceName(account.NumberPrefix) + "] AS INT START WITH 0 INCREMENT BY 1 NO CACHE";
                 dc.Database.ExecuteSqlCommand(sql);
 
-                var query2 = "SELECT NEXT VALUE FOR [dbo].[C" + account.AccountID.ToString() + EscapeSequenceName(account.NumberPrefix) + "]";
-                var last = dc.Database.SqlQuery<int>(query2).FirstOrDefault();
+                var nextValueQuery = "SELECT NEXT VALUE FOR [dbo].[C" + account.AccountID.ToString() + EscapeSequenceName(account.NumberPrefix) + "]";
+                dc.Database.SqlQuery<int>(nextValueQuery).FirstOrDefault();
             }
         }
 
@@ -178,27 +178,27 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
                         dc.Entry(_account).CurrentValues.SetValues(account);
                        
                         //Address Stuff
-                        foreach (var add in account.Addresses.Where(f => f.HasChanges))
+                        foreach (var address in account.Addresses.Where(f => f.HasChanges))
                         {
                             // PostcodeKey always mirrors Postcode on save.
-                            add.PostcodeKey = add.Postcode;
+                            address.PostcodeKey = address.Postcode;
                             //new or existing
                             //existing
-                            if (add.AddressID != 0)
+                            if (address.AddressID != 0)
                             {
-                                Address address = dc.Addresses.Find(add.AddressID);
-                                dc.Entry(address).CurrentValues.SetValues(add);
+                                Address _address = dc.Addresses.Find(address.AddressID);
+                                dc.Entry(_address).CurrentValues.SetValues(address);
                             }
                             else
                             {
                                 //new
-                                dc.Entry(add).State = System.Data.Entity.EntityState.Added;
+                                dc.Entry(address).State = System.Data.Entity.EntityState.Added;
 
-                                if (add.Country != null)
+                                if (address.Country != null)
                                 {
                                     // Marks the country as existing so EF does not try to insert a
                                     // copy of the lookup row.
-                                    dc.Entry(add.Country).State = System.Data.Entity.EntityState.Unchanged;
+                                    dc.Entry(address.Country).State = System.Data.Entity.EntityState.Unchanged;
                                 }
 
                             }
@@ -212,24 +212,24 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
                         dc.Entry(account).State = System.Data.Entity.EntityState.Added;
 
                         //Address Stuff
-                        foreach (var add in account.Addresses.Where(f => f.HasChanges))
+                        foreach (var address in account.Addresses.Where(f => f.HasChanges))
                         {
-                            add.PostcodeKey = add.Postcode;
+                            address.PostcodeKey = address.Postcode;
                             //new or existing
                             //existing
-                            if (add.AddressID != 0)
+                            if (address.AddressID != 0)
                             {
-                                dc.Entry(add).State = System.Data.Entity.EntityState.Modified;
+                                dc.Entry(address).State = System.Data.Entity.EntityState.Modified;
                             }
                             else
                             {
                                 //new
-                                dc.Entry(add).State = System.Data.Entity.EntityState.Added;
+                                dc.Entry(address).State = System.Data.Entity.EntityState.Added;
                             }
 
-                            if (add.Country != null)
+                            if (address.Country != null)
                             {
-                                dc.Entry(add.Country).State = System.Data.Entity.EntityState.Unchanged;
+                                dc.Entry(address.Country).State = System.Data.Entity.EntityState.Unchanged;
                             }
                         }
 
@@ -259,12 +259,12 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
         /// <summary>
         /// Stages changes without saving them; call Save() afterwards to write them.
         /// </summary>
-        public void Update(Account a)
+        public void Update(Account account)
         {
             try
             {
-                Account _a = dc.Accounts.Find(a.AccountID);
-                dc.Entry(_a).CurrentValues.SetValues(a);
+                Account _account = dc.Accounts.Find(account.AccountID);
+                dc.Entry(_account).CurrentValues.SetValues(account);
             }
             catch (Exception ex)
             {

@@ -50,8 +50,8 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
                     address.PostcodeKey = address.Postcode;
                     if (address.AddressID != 0)
                     {
-                        Address add = dc.Addresses.Find(address.AddressID);
-                        dc.Entry(add).CurrentValues.SetValues(address);
+                        Address _address = dc.Addresses.Find(address.AddressID);
+                        dc.Entry(_address).CurrentValues.SetValues(address);
                     }
                     else
                     {

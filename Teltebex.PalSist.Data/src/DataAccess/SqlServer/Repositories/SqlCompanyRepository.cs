@@ -45,14 +45,14 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
             }
             catch (Exception ex)
             {
-                string av_Error = ex.Message + Environment.NewLine + Environment.NewLine;
+                string error = ex.Message + Environment.NewLine + Environment.NewLine;
                 if (ex.InnerException != null)
                 {
-                    av_Error += ex.InnerException.Message + Environment.NewLine + Environment.NewLine;
+                    error += ex.InnerException.Message + Environment.NewLine + Environment.NewLine;
 
                     if (ex.InnerException.InnerException != null)
                     {
-                        av_Error += ex.InnerException.InnerException.Message + Environment.NewLine;
+                        error += ex.InnerException.InnerException.Message + Environment.NewLine;
                     }
                 }
 
@@ -60,9 +60,9 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
                 // error text to help diagnose connection failures.
                 CustomConnectionFactory cnFactory = new CustomConnectionFactory();
                 string dataSource = cnFactory.CreateConnection("Teltebex.PalSist.Data.DataAccess.PalSistContext").DataSource;
-                av_Error += Environment.NewLine + "Server: " + dataSource + Environment.NewLine;
+                error += Environment.NewLine + "Server: " + dataSource + Environment.NewLine;
 
-                throw new NotImplementedException(av_Error);
+                throw new NotImplementedException(error);
 
             }
 

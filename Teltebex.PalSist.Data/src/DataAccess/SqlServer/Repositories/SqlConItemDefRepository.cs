@@ -45,12 +45,12 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
         /// <summary>
         /// True when another live definition of the same type has the same description.
         /// </summary>
-        public bool DuplicatesExist(ConItemDef _conItemDefs)
+        public bool DuplicatesExist(ConItemDef conItemDef)
         {
-            return dc.ConItemDefs.AsNoTracking().Any(c => c.ConItemDefType == _conItemDefs.ConItemDefType &&
-                                                          c.Description == _conItemDefs.Description &&
+            return dc.ConItemDefs.AsNoTracking().Any(c => c.ConItemDefType == conItemDef.ConItemDefType &&
+                                                          c.Description == conItemDef.Description &&
                                                           !c.IsDeleted &&
-                                                          c.ConItemDefID != _conItemDefs.ConItemDefID);
+                                                          c.ConItemDefID != conItemDef.ConItemDefID);
         }
 
         public int Save(ConItemDef conItemDef)

@@ -49,12 +49,12 @@ namespace Teltebex.PalSist.Data.DataAccess.SqlServer.Repositories
         /// <summary>
         /// Copies values onto the tracked consignment; Save() writes them.
         /// </summary>
-        public void Update(Consignment c)
+        public void Update(Consignment consignment)
         { 
             try
             {
-                Consignment _c = dc.Consignments.Find(c.ConsignmentID);
-                dc.Entry(_c).CurrentValues.SetValues(c);
+                Consignment _consignment = dc.Consignments.Find(consignment.ConsignmentID);
+                dc.Entry(_consignment).CurrentValues.SetValues(consignment);
             }
             catch (Exception ex)
             {
