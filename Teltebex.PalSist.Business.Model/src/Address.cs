@@ -33,7 +33,7 @@ namespace Teltebex.PalSist.Business.Model
             countyValue = String.Empty;
             udprnValue = String.Empty;
             webValue = String.Empty;
-            countryIDValue = 28;
+            countryIDValue = (int)CountryName.England;
         }
 
         public int AddressID { get; set; }

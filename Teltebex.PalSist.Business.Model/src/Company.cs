@@ -23,7 +23,7 @@ namespace Teltebex.PalSist.Business.Model
         /// </summary>
         public Company()
         {
-            countryIDValue = 28;
+            countryIDValue = (int)CountryName.England;
         }
 
         public int CompanyID { get; set; }

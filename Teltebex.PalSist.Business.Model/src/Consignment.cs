@@ -27,7 +27,7 @@ namespace Teltebex.PalSist.Business.Model
         /// <summary>
         /// Overall weight cap. WeightError checks it last.
         /// </summary>
-        private const short tailerWeightLimit = 24000;
+        private const short trailerWeightLimit = 24000;
         /// <summary>
         /// Static and shared by every consignment. The parameterless constructor sets both limits
         /// from the PalletDistributor setting on each call, so they read 0 until one consignment
@@ -883,7 +883,7 @@ namespace Teltebex.PalSist.Business.Model
 
                 // Customer reference and the delivery time window are checked only for surcharge
                 // IDs 5 and 11.
-                if ((this.ServiceSurchargeID == 5) || (this.ServiceSurchargeID == 11)) // Custom specific.
+                if ((this.ServiceSurchargeID == (int)ServiceType.TimeSpecific) || (this.ServiceSurchargeID == (int)ServiceType.TimeSpecificGuaranteed))
                 {
                     if (propertyName == String.Empty || propertyName == "CustReference")
                     {
@@ -1012,9 +1012,9 @@ namespace Teltebex.PalSist.Business.Model
 
             if ((weight == 0) && !hideInitialError)
                 result += "Cannot be zero." + Environment.NewLine;
-            else if (((full + half + quarter) > 0) && (((1200 * full) + (HalfPalletWeightLimit * half) + (QuarterPalletWeightLimit * quarter)) < weight) && Teltebex.PalSist.UI.PalSist.Properties.Settings.Default.PalletDistributor == 0)
+            else if (((full + half + quarter) > 0) && (((FullPalletWeightLimit * full) + (HalfPalletWeightLimit * half) + (QuarterPalletWeightLimit * quarter)) < weight) && Teltebex.PalSist.UI.PalSist.Properties.Settings.Default.PalletDistributor == 0)
                 result += "Weight per pallet exceeded." + Environment.NewLine;
-            else if (weight > tailerWeightLimit)
+            else if (weight > trailerWeightLimit)
                 result += "Weight limit exceeded." + Environment.NewLine;
 
             return result;
@@ -1026,18 +1026,18 @@ namespace Teltebex.PalSist.Business.Model
         /// </summary>
         public static bool ValidConsignment(Manifest manifest, Consignment consignment, bool updateMessage, bool numberExists)
         {
-            bool tt = true;
-            bool bins = true;
-            bool nn = false;
+            bool timedValid = true;
+            bool binValid = true;
+            bool duplicateNumber = false;
             string message = string.Empty;
 
             // Check Consignment is OK : Timed Deliveries.
-            if (consignment.ServiceSurchargeID == 5 || consignment.ServiceSurchargeID == 11) // Custom specific.
+            if (consignment.ServiceSurchargeID == (int)ServiceType.TimeSpecific || consignment.ServiceSurchargeID == (int)ServiceType.TimeSpecificGuaranteed)
             {
                 // Unlike the indexer, this requires only a non-zero time, not one inside the
                 // window.
-                tt = ((!string.IsNullOrEmpty(consignment.CustReference)) && consignment.DelTime != 0);
-                if (updateMessage && !tt)
+                timedValid = ((!string.IsNullOrEmpty(consignment.CustReference)) && consignment.DelTime != 0);
+                if (updateMessage && !timedValid)
                     message = "Invalid Timed Delivery. | ";
             }
 
@@ -1045,8 +1045,8 @@ namespace Teltebex.PalSist.Business.Model
             // them whatever the setting.
             if (consignment.BINRequest && Teltebex.PalSist.UI.PalSist.Properties.Settings.Default.PalletDistributor == 0)
             {
-                bins = ((!string.IsNullOrEmpty(consignment.BINContact)) && (!string.IsNullOrEmpty(consignment.BINReference)));
-                if (updateMessage && !bins)
+                binValid = ((!string.IsNullOrEmpty(consignment.BINContact)) && (!string.IsNullOrEmpty(consignment.BINReference)));
+                if (updateMessage && !binValid)
                     message += "Invalid BIN Request. | ";
             }
 
@@ -1054,8 +1054,8 @@ namespace Teltebex.PalSist.Business.Model
             {
                 // This count includes deleted consignments, and the consignment itself when it is
                 // in the list. The indexer skips deleted ones.
-                nn = manifest.Consignments.Count(c => c.Number == consignment.Number) > 1;
-                if (updateMessage && nn)
+                duplicateNumber = manifest.Consignments.Count(c => c.Number == consignment.Number) > 1;
+                if (updateMessage && duplicateNumber)
                     message += consignment.Number.Trim() + " already exists. | ";
             }
 
@@ -1071,12 +1071,12 @@ namespace Teltebex.PalSist.Business.Model
                 (consignment.Weight == 0 || consignment.Total == 0) || consignment.ServiceSurchargeID == 0) || pTypeError);
 
             // A missing address and an address without a postcode fail alike.
-            bool cc = consignment.Collection != null && !String.IsNullOrEmpty(consignment.Collection.Postcode);
-            if (updateMessage && !cc)
+            bool hasCollection = consignment.Collection != null && !String.IsNullOrEmpty(consignment.Collection.Postcode);
+            if (updateMessage && !hasCollection)
                 message += "No Collection Address | ";
 
-            bool dell = (consignment.Delivery != null && !string.IsNullOrEmpty(consignment.Delivery.Postcode));
-            if (updateMessage && !dell)
+            bool hasDelivery = (consignment.Delivery != null && !string.IsNullOrEmpty(consignment.Delivery.Postcode));
+            if (updateMessage && !hasDelivery)
                 message += "No Delivery Address | ";
             if (updateMessage && !isValid)
                 message += "Consignment incomplete";
@@ -1088,7 +1088,7 @@ namespace Teltebex.PalSist.Business.Model
             else
                 Consignment.UIMessage = string.Empty;
 
-            return (tt && bins && !nn && isValid && cc && dell);
+            return (timedValid && binValid && !duplicateNumber && isValid && hasCollection && hasDelivery);
         }
         #endregion
     }

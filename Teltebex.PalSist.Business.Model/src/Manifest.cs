@@ -18,7 +18,7 @@ namespace Teltebex.PalSist.Business.Model
         /// Message texts. Maximum20Characters matches the MaxLength(20) on TrailerID, while Number
         /// is limited to 10.
         /// </summary>
-        public const string TrailerIDAlreadyExits = "Manifest already exists.";
+        public const string TrailerIDAlreadyExists = "Manifest already exists.";
         public const string Maximum20Characters = "20 characters max.";
         #endregion
         
@@ -320,7 +320,7 @@ namespace Teltebex.PalSist.Business.Model
                     else if (TrailerID.Length > 20)
                         result += Maximum20Characters + Environment.NewLine;
                     else if (TrailerIDExists())
-                        result += TrailerIDAlreadyExits + Environment.NewLine;
+                        result += TrailerIDAlreadyExists + Environment.NewLine;
                 }
 
                 if (propertyName == String.Empty || propertyName == "Receipt")

@@ -65,7 +65,7 @@ namespace Teltebex.PalSist.Business.Model
             quantityValue = previousPallet.quantityValue;
             weightValue = previousPallet.weightValue;
             loadingMetreValue = previousPallet.loadingMetreValue;
-            lengthValue = previousPallet.lengthValue; ;
+            lengthValue = previousPallet.lengthValue;
             widthValue = previousPallet.widthValue;
             heightValue = previousPallet.heightValue;
             notesValue = previousPallet.notesValue;
@@ -711,8 +711,8 @@ namespace Teltebex.PalSist.Business.Model
                 #endregion
 
                 quarterValue = (Int16)(quarterTypeValue * tempQuantityValue);
-                halfValue = (Int16)(halfTypeValue * tempQuantityValue); ;
-                fullValue = (Int16)(fullTypeValue * tempQuantityValue); ;
+                halfValue = (Int16)(halfTypeValue * tempQuantityValue);
+                fullValue = (Int16)(fullTypeValue * tempQuantityValue);
             }
             #region set the truck capacity information
 

@@ -77,7 +77,7 @@ namespace Teltebex.PalSist.Business.Model
                 postcode = postcode.Replace(" ", string.Empty);
             }
             //United Kingdom
-            if (countryID >= 28)
+            if (countryID >= (int)CountryName.England)
             {
                 // This branch is tested first, so every ID of 28 or more takes the UK rules, not
                 // just one value.
@@ -99,7 +99,7 @@ namespace Teltebex.PalSist.Business.Model
                 }
             }
             //Ireland
-            else if (countryID == 13)
+            else if (countryID == (int)CountryName.Ireland)
             {
                 if (fullPostcode)
                 {
@@ -120,7 +120,7 @@ namespace Teltebex.PalSist.Business.Model
                     }
                 }
             }
-            else if (countryID == 1 || countryID == 2 || countryID == 3 || countryID == 6 || countryID == 12 || countryID == 17)
+            else if (countryID == (int)CountryName.Austria || countryID == (int)CountryName.Belgium || countryID == (int)CountryName.Bulgaria || countryID == (int)CountryName.Denmark || countryID == (int)CountryName.Hungary || countryID == (int)CountryName.Luxembourg)
             {
                 // These IDs use the four-digit pattern whether or not fullPostcode is set.
                 if (!Regex.IsMatch(postcode, eUPostcodeNNNNRegEx) || String.IsNullOrEmpty(postcode))
@@ -128,7 +128,7 @@ namespace Teltebex.PalSist.Business.Model
                     message += "Postcode format must be NNNN" + Environment.NewLine;
                 }
             }
-            else if (countryID == 7 || countryID == 8 || countryID == 9 || countryID == 10 || countryID == 14 || countryID == 16 || countryID == 25 || countryID == 22)
+            else if (countryID == (int)CountryName.Estonia || countryID == (int)CountryName.Finland || countryID == (int)CountryName.France || countryID == (int)CountryName.Germany || countryID == (int)CountryName.Italy || countryID == (int)CountryName.Lithuania || countryID == (int)CountryName.Spain || countryID == (int)CountryName.Romania)
             {
                 // These IDs use the five-digit pattern whether or not fullPostcode is set.
                 if (!Regex.IsMatch(postcode, eUPostcodeNNNNNRegEx) || String.IsNullOrEmpty(postcode))
@@ -136,7 +136,7 @@ namespace Teltebex.PalSist.Business.Model
                     message += "Postcode format must be NNNNN" + Environment.NewLine;
                 }
             }
-            else if (countryID == 5 || countryID == 23 || countryID == 26)
+            else if (countryID == (int)CountryName.CzechRepublic || countryID == (int)CountryName.Slovakia || countryID == (int)CountryName.Sweden)
             {
                 if (fullPostcode)
                 {
@@ -155,7 +155,7 @@ namespace Teltebex.PalSist.Business.Model
                 }
             }
             //Latvia
-            else if (countryID == 15)
+            else if (countryID == (int)CountryName.Latvia)
             {
                 if (fullPostcode)
                 {
@@ -175,7 +175,7 @@ namespace Teltebex.PalSist.Business.Model
                 }
             }
             //Cyprus
-            else if (countryID == 4)
+            else if (countryID == (int)CountryName.Cyprus)
             {
                 if (fullPostcode)
                 {
@@ -193,7 +193,7 @@ namespace Teltebex.PalSist.Business.Model
                 }
             }
             //Slovenia
-            else if (countryID == 24)
+            else if (countryID == (int)CountryName.Slovenia)
             {
                 if (fullPostcode)
                 {
@@ -210,7 +210,7 @@ namespace Teltebex.PalSist.Business.Model
                     }
                 }
             }
-            else if (countryID == 18)
+            else if (countryID == (int)CountryName.Malta)
             {
                 if (fullPostcode)
                 {
@@ -229,7 +229,7 @@ namespace Teltebex.PalSist.Business.Model
                     }
                 }
             }
-            else if (countryID == 19)
+            else if (countryID == (int)CountryName.Netherlands)
             {
                 if (fullPostcode)
                 {
@@ -248,7 +248,7 @@ namespace Teltebex.PalSist.Business.Model
                 }
             }
             //Poland
-            else if (countryID == 20)
+            else if (countryID == (int)CountryName.Poland)
             {
                 if (fullPostcode)
                 {
@@ -267,7 +267,7 @@ namespace Teltebex.PalSist.Business.Model
                 }
             }
             //Portugal
-            else if (countryID == 21)
+            else if (countryID == (int)CountryName.Portugal)
             {
                 if (fullPostcode)
                 {

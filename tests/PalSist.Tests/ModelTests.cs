@@ -141,7 +141,7 @@ namespace PalSist.Tests
             manifest.TrailerID = new string('A', 21);
             Assert.Equal(Manifest.Maximum20Characters, manifest["TrailerID"]);
             manifest.TrailerID = "tr0001";
-            Assert.Equal(Manifest.TrailerIDAlreadyExits, manifest["TrailerID"]);
+            Assert.Equal(Manifest.TrailerIDAlreadyExists, manifest["TrailerID"]);
             manifest.Receipt = receipt.AddDays(1);
             Assert.Equal(string.Empty, manifest.Error);
             manifest.Receipt = null;
