@@ -19,59 +19,59 @@ namespace Teltebex.PalSist.Business.Services
         /// as a new exception whose message holds the failure's own message plus up to two inner
         /// ones, with the failure itself as its inner exception.
         /// </summary>
-        public static void SendError(Exception _ex)
+        public static void SendError(Exception exception)
         {
 
             try
             {
-                MailMessage my_message = new MailMessage();
-                SmtpClient my_smtp_client = new SmtpClient();
+                MailMessage message = new MailMessage();
+                SmtpClient smtpClient = new SmtpClient();
 
-                my_message.From = new MailAddress("errors@mail.example", "PalSist Error");
+                message.From = new MailAddress("errors@mail.example", "PalSist Error");
 
-                my_message.To.Add(new MailAddress("palsist-errors@mail.example", "Support Team"));
+                message.To.Add(new MailAddress("palsist-errors@mail.example", "Support Team"));
 
-                my_message.Subject = "Error Message";
-                my_message.IsBodyHtml = false;
+                message.Subject = "Error Message";
+                message.IsBodyHtml = false;
                 string errormessage=null;
                 // Concatenating onto null treats it as empty, so this yields just the header.
                 errormessage = errormessage + "PalSist Error - Occurred on " + DateTime.Now.ToLongDateString() + " @ " + DateTime.Now.ToLongTimeString() + Environment.NewLine + Environment.NewLine;
-                errormessage +=_ex.Message;
+                errormessage +=exception.Message;
                 // Only two inner levels are included. Deeper causes and the inner stack traces are
                 // left out.
-                if (_ex.InnerException != null)
+                if (exception.InnerException != null)
                 {
-                    errormessage = errormessage + _ex.InnerException.Message + Environment.NewLine + Environment.NewLine;
-                    if (_ex.InnerException.InnerException != null)
+                    errormessage = errormessage + exception.InnerException.Message + Environment.NewLine + Environment.NewLine;
+                    if (exception.InnerException.InnerException != null)
                     {
-                        errormessage = errormessage + (_ex.InnerException.InnerException.Message + Environment.NewLine);
+                        errormessage = errormessage + (exception.InnerException.InnerException.Message + Environment.NewLine);
                     }
                 }
 
-                errormessage = errormessage + (Environment.NewLine + _ex.StackTrace);
+                errormessage = errormessage + (Environment.NewLine + exception.StackTrace);
 
-                string strHostName = System.Net.Dns.GetHostName();
-                errormessage += Environment.NewLine + string.Format("Local Machine's Host Name: " + strHostName);
+                string hostName = System.Net.Dns.GetHostName();
+                errormessage += Environment.NewLine + string.Format("Local Machine's Host Name: " + hostName);
 
                 // Then using host name, get the IP address list..
-                IPHostEntry ipEntry = System.Net.Dns.GetHostEntry(strHostName);
+                IPHostEntry ipEntry = System.Net.Dns.GetHostEntry(hostName);
                 // Every address the host entry lists is numbered from 0, so one machine can
                 // produce several lines.
-                IPAddress[] addr = ipEntry.AddressList;
+                IPAddress[] addresses = ipEntry.AddressList;
 
-                for (int i = 0; i < addr.Length; i++)
+                for (int i = 0; i < addresses.Length; i++)
                 {
-                    errormessage = errormessage + Environment.NewLine + string.Format("IP Address {0}: {1} ", i, addr[i].ToString());
+                    errormessage = errormessage + Environment.NewLine + string.Format("IP Address {0}: {1} ", i, addresses[i].ToString());
                 }
                 // Empty when the public lookup fails, because that call swallows its own errors.
                 errormessage = errormessage + Environment.NewLine + string.Format("Internet Address: {0}", NetworkAddress.GetInternetAddress());
 
-                System.Version _Version;
+                System.Version version;
                 // This is the version of the assembly containing this class, not necessarily the
                 // running executable.
-                _Version = Assembly.GetExecutingAssembly().GetName().Version;
+                version = Assembly.GetExecutingAssembly().GetName().Version;
 
-                errormessage = errormessage + Environment.NewLine + string.Format("Version: v{0}.{1}.{2}.{3}", _Version.Major, _Version.Minor, _Version.Build, _Version.Revision);
+                errormessage = errormessage + Environment.NewLine + string.Format("Version: v{0}.{1}.{2}.{3}", version.Major, version.Minor, version.Build, version.Revision);
 
                 errormessage = errormessage + Environment.NewLine + string.Format("Current Logged UserName: " + Environment.UserName);
 
@@ -80,19 +80,19 @@ namespace Teltebex.PalSist.Business.Services
                 errormessage = errormessage + Environment.NewLine + string.Format("OS Version: " + Environment.OSVersion.VersionString);
 
                 //add the errormessage content to the emailbody
-                my_message.Body = errormessage;
+                message.Body = errormessage;
 
-                my_smtp_client.Host = "smtp.gmail.com";
+                smtpClient.Host = "smtp.gmail.com";
                 // Port 587 combined with EnableSsl upgrades the plain connection through STARTTLS.
-                my_smtp_client.Port = 587;
+                smtpClient.Port = 587;
 
                 PasswordService myencrypt = new PasswordService();
                 myencrypt.EncryptedPassword = "ENCRYPTED_PASSWORD_PLACEHOLDER";
-                my_smtp_client.Credentials = new System.Net.NetworkCredential("smtp-user@mail.example", myencrypt.DecryptWithByteArray());
+                smtpClient.Credentials = new System.Net.NetworkCredential("smtp-user@mail.example", myencrypt.DecryptWithByteArray());
 
-                my_smtp_client.EnableSsl = true;
+                smtpClient.EnableSsl = true;
 
-                my_smtp_client.Send(my_message);
+                smtpClient.Send(message);
             }
             catch (Exception ex)
             {

@@ -45,9 +45,9 @@ namespace Teltebex.PalSist.Business.Services
           Company company = companyService.GetCompany();
           // Zero selects the first layout. Any other value, including a negative one, selects the
           // second.
-          int _pallet = Teltebex.PalSist.UI.PalSist.Properties.Settings.Default.PalletDistributor;
+          int palletDistributor = Teltebex.PalSist.UI.PalSist.Properties.Settings.Default.PalletDistributor;
           
-          if (_pallet == 0)
+          if (palletDistributor == 0)
           {
               // The order of Columns.Add fixes the table's column order. Rows are filled by name,
               // so a new column needs both an Add here and an assignment below, or its cells stay
@@ -379,7 +379,7 @@ namespace Teltebex.PalSist.Business.Services
                       row["DelTelNo"] = this.limitFieldSize(item.Delivery.Telephone, 30);
                       // DelTime is read as seconds, so 37800 gives 10:30. Only the Hours component
                       // is used, so 90000 seconds (one day and one hour) prints as 01:00.
-                      TimeSpan dTime = new TimeSpan(0, 0, item.DelTime);
+                      TimeSpan deliveryTime = new TimeSpan(0, 0, item.DelTime);
                       // Uses the same fixed "/" separator as the first layout.
                       row["DelDate"] = (item.DelDate == null) ? string.Empty : ((DateTime)item.DelDate).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture); 
                       // The match is exact and case-sensitive. These two codes always print 15:00
@@ -391,7 +391,7 @@ namespace Teltebex.PalSist.Business.Services
                       else
                       {
                         // "0#" pads each part to two digits, so 9 hours 5 minutes gives "09:05".
-                        row["DelTime"] = dTime.Hours.ToString("0#") + ":" + dTime.Minutes.ToString("0#");
+                        row["DelTime"] = deliveryTime.Hours.ToString("0#") + ":" + deliveryTime.Minutes.ToString("0#");
                       }
                       row["PalletType"] = item.PalletType;
                       row["Quantity"] = item.Total.ToString();
@@ -413,28 +413,27 @@ namespace Teltebex.PalSist.Business.Services
           this.ProduceCSV(_output, output, false);
         }
 
-        private void removeBlankLines(ref List<String> sa, Address ad)
+        private void removeBlankLines(ref List<String> lines, Address address)
         {
-          sa = null;
-          sa = new List<string>() { ad.AddressLine1, ad.AddressLine2, ad.AddressLine3, ad.AddressLine4, ad.AddressLine5 };
-          sa.RemoveAll(string.IsNullOrWhiteSpace);
+          lines = new List<string>() { address.AddressLine1, address.AddressLine2, address.AddressLine3, address.AddressLine4, address.AddressLine5 };
+          lines.RemoveAll(string.IsNullOrWhiteSpace);
           
           // Add Town and County
-          if (sa.Count > 4)
+          if (lines.Count > 4)
           {
-            sa[3] = this.combineAddressFields(sa[3], sa[4]);
-            sa[4] = this.combineAddressFields(ad.Town, ad.County);
+            lines[3] = this.combineAddressFields(lines[3], lines[4]);
+            lines[4] = this.combineAddressFields(address.Town, address.County);
           }
           else
           {
-            if (sa.Count > 3)
+            if (lines.Count > 3)
             {
-              sa.Add(this.combineAddressFields(ad.Town, ad.County));
+              lines.Add(this.combineAddressFields(address.Town, address.County));
             }
             else
             {
-              sa.Add(this.limitFieldSize(ad.Town, 40));
-              sa.Add(this.limitFieldSize(ad.County, 40));
+              lines.Add(this.limitFieldSize(address.Town, 40));
+              lines.Add(this.limitFieldSize(address.County, 40));
             }
           }
         }
@@ -444,19 +443,19 @@ namespace Teltebex.PalSist.Business.Services
         /// characters keeps the first 40, so 25 + 1 + 20 = 46 gives 40. A null in either argument
         /// throws on Trim.
         /// </summary>
-        private string combineAddressFields(string linea, string lineb)
+        private string combineAddressFields(string firstLine, string secondLine)
         {
-          String Line = linea.Trim();
-          if (!String.IsNullOrEmpty(linea) && !String.IsNullOrEmpty(lineb))
+          String combined = firstLine.Trim();
+          if (!String.IsNullOrEmpty(firstLine) && !String.IsNullOrEmpty(secondLine))
           {
-              Line += " ";
+              combined += " ";
           }
-          Line += lineb.Trim();
-          if (Line.Length > 40)
+          combined += secondLine.Trim();
+          if (combined.Length > 40)
           {
-            return Line.Substring(0,40);
+            return combined.Substring(0,40);
           }
-          return Line;
+          return combined;
         }
 
     /// <summary>
@@ -474,12 +473,12 @@ namespace Teltebex.PalSist.Business.Services
     }
 
     /// <summary>
-    /// A CountryID above 27 is written as "United Kingdom" whatever the record's Description says.
-    /// IDs of 27 and below use Description. A null country throws.
+    /// A CountryID from England on is written as "United Kingdom" whatever the record's
+    /// Description says. Lower IDs use Description. A null country throws.
     /// </summary>
     private string CountryUK(Country country)
     {
-        if (country.CountryID > 27)
+        if (country.CountryID >= (int)CountryName.England)
         {
             return "United Kingdom";
         }

@@ -17,11 +17,11 @@ namespace Teltebex.PalSist.Business.Services
 
             try
             {
-                WebRequest wrq = WebRequest.Create(url);
-                using (WebResponse wrs = wrq.GetResponse())
-                using (StreamReader sr = new StreamReader(wrs.GetResponseStream()))
+                WebRequest request = WebRequest.Create(url);
+                using (WebResponse webResponse = request.GetResponse())
+                using (StreamReader reader = new StreamReader(webResponse.GetResponseStream()))
                 {
-                    string response = sr.ReadToEnd().Trim();
+                    string response = reader.ReadToEnd().Trim();
                     string[] parts = response.Split(':');
                     // Takes the text after the first colon, skips one character and cuts at '<'.
                     // For example "Name: abc<x" yields "abc".

@@ -56,7 +56,7 @@ namespace Teltebex.PalSist.Business.Services
             return Places(Call("find", debug, "key", key, "postcode", postcode));
         }
 
-        public List<AddressFind> ReturnAddressIntBYPostalCodeResults(string key, string iso2, string postcode, int maxResults, bool debug)
+        public List<AddressFind> ReturnAddressIntByPostalCodeResults(string key, string iso2, string postcode, int maxResults, bool debug)
         {
             return Limit(Places(Call("findbypostcode", debug, "key", key, "country", iso2, "postcode", postcode)), maxResults);
         }

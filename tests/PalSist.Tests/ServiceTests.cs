@@ -107,7 +107,7 @@ namespace PalSist.Tests
                     Assert.Equal("Avon Pallets Ltd", address.CompanyName);
                     Assert.Equal("Rugby", address.Town);
 
-                    var streets = service.ReturnAddressIntBYPostalCodeResults("PREMISES", "DE", "10115", -1, false);
+                    var streets = service.ReturnAddressIntByPostalCodeResults("PREMISES", "DE", "10115", -1, false);
                     Assert.Equal("Invalidenstrasse", streets.Single().StreetAddress);
                     Assert.Equal(2, service.ReturnAddressIntListBuildings("PREMISES", streets.Single().Id, false).Count);
 

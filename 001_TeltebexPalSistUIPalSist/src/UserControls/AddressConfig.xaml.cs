@@ -541,7 +541,7 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
                                         this.dgPostcodeList.ItemsSource = presultFinds;
                                     }
 
-                                    var addressFinds = this.UserControlPostcodeAnywhereAddressService.ReturnAddressIntBYPostalCodeResults(
+                                    var addressFinds = this.UserControlPostcodeAnywhereAddressService.ReturnAddressIntByPostalCodeResults(
                                         this.premisesLevelKey, country.ISO2, this.postcodeKey.Text.ToString(), -1, this.debugMode);
 
                                     presultFinds.Clear();
