@@ -195,28 +195,28 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
                     EmailService emailService = new EmailService();
                     // The manifest comes from page 4's DataContext, the same object FinishPage
                     // sends.
-                    Manifest manifestToazt = (Manifest)inboundReceiptWizardPage4.DataContext;
+                    Manifest manifestToSend = (Manifest)inboundReceiptWizardPage4.DataContext;
 
                     AddressService accountAddressService = new AddressService(true);
-                    Address accountAddress = accountAddressService.GetAddress(manifestToazt.AccountID, AddressType.Billing);
+                    Address accountAddress = accountAddressService.GetAddress(manifestToSend.AccountID, AddressType.Billing);
 
                     try
                     {
                         // The receipt file is built on every visit to the preview page. Its path
                         // is what FinishPage later attaches and what closing the window deletes if
                         // no email went out.
-                        ManifestFileSaved = emailService.CreateInboundReceipt(manifestToazt, true, Properties.Settings.Default.LogoEmail, Properties.Settings.Default.TrailerReceiptText);
+                        ManifestFileSaved = emailService.CreateInboundReceipt(manifestToSend, true, Properties.Settings.Default.LogoEmail, Properties.Settings.Default.TrailerReceiptText);
                         if (!string.IsNullOrEmpty(ManifestFileSaved) && File.Exists(ManifestFileSaved))
                         {
                             Uri theUri = new Uri(ManifestFileSaved);
                             reportPreviewPage.reportPreview.Navigate(theUri);
 
                             reportPreviewPage.emailTo.Text = updateEmail(accountAddress.Email);
-                            reportPreviewPage.emailSubject.Text = "Manifest - Trailer ID " + manifestToazt.TrailerID + " - Automated Email";
+                            reportPreviewPage.emailSubject.Text = "Manifest - Trailer ID " + manifestToSend.TrailerID + " - Automated Email";
 
                             // Only prices of consignments still on the manifest are checked. A
                             // zero price warns but does not block sending.
-                            if (manifestToazt.Consignments.Any(p => p.CustPrice == 0 && !p.IsDeleted))
+                            if (manifestToSend.Consignments.Any(p => p.CustPrice == 0 && !p.IsDeleted))
                                 _mainLauncherForm.Dispatcher.BeginInvoke(new Action(delegate()
                                 {
                                     MessageBoxHelper.ShowOk(_mainLauncherForm, "One or more consignments are zero priced!", MessageBoxType.Warning);

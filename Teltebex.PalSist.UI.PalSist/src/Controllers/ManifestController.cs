@@ -112,7 +112,7 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
 
             testMode = false;
 
-            _mainLauncherForm.savePartialMainfests.IsEnabled = Settings.Default.Wiz1EnablePartialManifestSaving;
+            _mainLauncherForm.savePartialManifests.IsEnabled = Settings.Default.Wiz1EnablePartialManifestSaving;
             HelpFileToDisplay = @"http://www.help.example/help/PalSistHelp.html?Introduction.html";
 
         }        
@@ -372,21 +372,21 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
 
                     _mainLauncherForm.collectionAddress.Visibility = Visibility.Hidden;
                     
-                    AccountService actb = new AccountService(true);
-                    Account selectedActb = (Account)manifestWizardPage1.dataGridAccounts.SelectedItem;
+                    AccountService accountService = new AccountService(true);
+                    Account selectedAccount = (Account)manifestWizardPage1.dataGridAccounts.SelectedItem;
 
                     if (testMode)
                     {
-                        newManifest.Account = actb.GetAccount(29);
+                        newManifest.Account = accountService.GetAccount(29);
 
                         if (newManifest.Account == null)
-                            newManifest.Account = actb.GetAccount(1);
+                            newManifest.Account = accountService.GetAccount(1);
                     }
                     else
                     {
                         // SelectedItem is assumed non-null because Next on page 1 is enabled only
                         // once an account code is shown.
-                        newManifest.Account = actb.GetAccount(selectedActb.AccountID);
+                        newManifest.Account = accountService.GetAccount(selectedAccount.AccountID);
                     }
                                         
 
@@ -477,7 +477,7 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
                     break;
                 
                 case "CollectionAddressWizardPage":
-                    _mainLauncherForm.savePartialMainfests.Visibility = Visibility.Hidden;
+                    _mainLauncherForm.savePartialManifests.Visibility = Visibility.Hidden;
                     _mainLauncherForm.consignmentAdminButtons.addConsignment.Visibility = Visibility.Hidden;
 
                     if (_mainLauncherForm.collectionAddress.useAccountAddress.IsChecked.Value)
@@ -561,7 +561,7 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
 
                 case "ManifestWizardPage6":
                     HelpFileToDisplay = @"http://www.help.example/help/PalSistHelp.html?ConsignmentDetails.html";
-                    _mainLauncherForm.savePartialMainfests.Visibility = Visibility.Hidden;
+                    _mainLauncherForm.savePartialManifests.Visibility = Visibility.Hidden;
                     _mainLauncherForm.consignmentAdminButtons.addConsignment.Visibility = Visibility.Hidden;
 
                     newConsignment.Manifest = newManifest; //for cheque fee calculation
@@ -649,7 +649,7 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
                     HelpFileToDisplay = @"http://www.help.example/help/PalSistHelp.html?ReviewandaddConsignments.html";
                     
                      //now allow partial loading
-                    _mainLauncherForm.savePartialMainfests.Visibility = Visibility.Visible;
+                    _mainLauncherForm.savePartialManifests.Visibility = Visibility.Visible;
                     
                     manifestWizardPage8.accountCode.Text = manifestWizardPage1.accountCode.Text;
                     manifestWizardPage8.accountName.Text = manifestWizardPage1.accountName.Text;
@@ -695,7 +695,7 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
                
                 case "ReportPreviewPage":
                     //now disable partial loading for finish step
-                    _mainLauncherForm.savePartialMainfests.Visibility = Visibility.Hidden;
+                    _mainLauncherForm.savePartialManifests.Visibility = Visibility.Hidden;
                     _mainLauncherForm.consignmentAdminButtons.addConsignment.Visibility = Visibility.Hidden;
                     HelpFileToDisplay = @"http://www.help.example/help/PalSistHelp.html?ReportPreview.html";      
 

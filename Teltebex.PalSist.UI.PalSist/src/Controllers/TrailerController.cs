@@ -66,7 +66,7 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
             allServiceSurcharges = new ServiceSurchargeService(true).GetServiceSurcharges(false);
             ((CollectionViewSource)trailerArrivesWizardPage4.consignmentDetails.Resources["cvsSurcharge"]).Source = allServiceSurcharges;
 
-            _mainLauncherForm.savePartialMainfests.IsEnabled = Settings.Default.Wiz2EnablePartialManifestSaving;
+            _mainLauncherForm.savePartialManifests.IsEnabled = Settings.Default.Wiz2EnablePartialManifestSaving;
             HelpFileToDisplay = @"http://www.help.example/help/PalSistHelp.html?TrailerArrives.html";
         }
 
@@ -87,7 +87,7 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
             _mainLauncherForm.consignmentAdminButtons.deleteManifest.Visibility = consignmentButtons;
             _mainLauncherForm.consignmentAdminButtons.completedTrailer.Visibility = consignmentButtons;
             _mainLauncherForm.collectionAddress.Visibility = loadedPage == trailerArrivesWizardPage4 ? Visibility.Visible : Visibility.Collapsed;
-            _mainLauncherForm.savePartialMainfests.Visibility = onConsignments ? Visibility.Visible : Visibility.Hidden;
+            _mainLauncherForm.savePartialManifests.Visibility = onConsignments ? Visibility.Visible : Visibility.Hidden;
 
             switch (loadedPage.GetType().Name)
             {
@@ -309,7 +309,7 @@ namespace Teltebex.PalSist.UI.PalSist.Controllers
         /// <summary>
         /// Drops consignments added in this wizard that were never completed.
         /// </summary>
-        public void RemoveIncompeleteAddedConsignments()
+        public void RemoveIncompleteAddedConsignments()
         {
             if (manifest == null)
                 return;

@@ -63,7 +63,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
             InitializeComponent();
 
             CommandBinding previousPageCommand = new CommandBinding(PalSistCommands.PreviousPage);
-            previousPageCommand.Executed += new ExecutedRoutedEventHandler(cmdPrevioustPage_Executed);
+            previousPageCommand.Executed += new ExecutedRoutedEventHandler(cmdPreviousPage_Executed);
             previousPageCommand.CanExecute += new CanExecuteRoutedEventHandler(cmdPreviousPage_CanExecute);
             CommandBindings.Add(previousPageCommand);
 
@@ -124,7 +124,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
             minHeight = 420;
             minWidth = 560; 
                         
-            resizeControl.sCale.IsChecked = Settings.Default.ScaleWindowSizeChanges;            
+            resizeControl.scale.IsChecked = Settings.Default.ScaleWindowSizeChanges;            
             
             MinHeight = minHeight * resizeControl.uiScaleSlider.Minimum;
             MinWidth = minWidth * resizeControl.uiScaleSlider.Minimum;
@@ -206,9 +206,9 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
 
             if ((e.PreviousSize.Width == 0) || (e.PreviousSize.Height == 0))
             {
-                newSize = new Size(560, 420);
-                Width = 560;
-                Height = 420;
+                newSize = new Size(minWidth, minHeight);
+                Width = minWidth;
+                Height = minHeight;
             }
             else newSize = e.NewSize;
 
@@ -225,10 +225,10 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                 inhibitSizeChange = false;                
             }
             
-            double height = Math.Abs((double)(e.NewSize.Width - e.PreviousSize.Width))/(double)e.PreviousSize.Width;
-            double width = Math.Abs((double)(e.NewSize.Height - e.PreviousSize.Height))/(double)e.PreviousSize.Height;
+            double widthChange = Math.Abs(e.NewSize.Width - e.PreviousSize.Width) / e.PreviousSize.Width;
+            double heightChange = Math.Abs(e.NewSize.Height - e.PreviousSize.Height) / e.PreviousSize.Height;
                 
-            if (height > width )
+            if (widthChange > heightChange)
                 widthChanged = true;
             else
                 widthChanged = false;
@@ -250,7 +250,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
         {
             resizeTimer.IsEnabled = false;                       
 
-            if (resizeControl.sCale.IsChecked == true)
+            if (resizeControl.scale.IsChecked == true)
             {
                 if (WindowState == WindowState.Maximized)
                 {
@@ -258,16 +258,16 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                 }
                 else
                 {                    
-                    double twh = minHeight / minWidth;
+                    double aspectRatio = minHeight / minWidth;
 
-                    if ((Height / Width) != twh)
+                    if ((Height / Width) != aspectRatio)
                     {
                         inhibitSizeChange = true;
 
                         if (widthChanged == true)
-                            Height = Width * twh;
+                            Height = Width * aspectRatio;
                         else
-                            Width = Height / twh;
+                            Width = Height / aspectRatio;
 
                         resizeControl.uiScaleSlider.Value = Height / minHeight;
                     }
@@ -275,16 +275,16 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
 
                 if (_manifestController != null)
                 {
-                    _manifestController.reportPreviewPage.ZoomReport(resizeControl.uiIntergerUpDown.Value.Value);
+                    _manifestController.reportPreviewPage.ZoomReport(resizeControl.uiIntegerUpDown.Value.Value);
                 }
                 if (_trailerController != null)
                 {
-                    _trailerController.reportPreviewPage.ZoomReport(resizeControl.uiIntergerUpDown.Value.Value);
+                    _trailerController.reportPreviewPage.ZoomReport(resizeControl.uiIntegerUpDown.Value.Value);
                 }
 
                 if (_inboundController != null)
                 {
-                    _inboundController.reportPreviewPage.ZoomReport(resizeControl.uiIntergerUpDown.Value.Value);
+                    _inboundController.reportPreviewPage.ZoomReport(resizeControl.uiIntegerUpDown.Value.Value);
                 }
             }
         }
@@ -298,7 +298,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
             {                
                 if (hasGoneFullScreen == false)
                 {
-                    if(resizeControl.sCale.IsChecked == true)
+                    if(resizeControl.scale.IsChecked == true)
                     {
                         Height = minHeight * resizeControl.uiScaleSlider.Value;
                         Width = minWidth * resizeControl.uiScaleSlider.Value;
@@ -311,10 +311,10 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
 
         private void help_Click(object sender, RoutedEventArgs e)
         {
-            AboutForm Settings = new AboutForm();
-            Settings.Owner = this;
+            AboutForm aboutForm = new AboutForm();
+            aboutForm.Owner = this;
             helpButtons.IsEnabled = false;
-            Settings.ShowDialog();
+            aboutForm.ShowDialog();
             helpButtons.IsEnabled = true;
         }
                 
@@ -330,7 +330,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                 WindowState = WindowState.Normal;
             }
 
-            if (resizeControl.sCale.IsChecked == true)
+            if (resizeControl.scale.IsChecked == true)
             {
                 resizeControl.uiScaleSlider.Value = Convert.ToDouble(Settings.Default.DefaultWindowScale);
                 Height = minHeight * resizeControl.uiScaleSlider.Value;
@@ -551,7 +551,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
             else if (startPage.rbPreferences.IsChecked.Value == true)
             {
                 if (userPreferencesPage != null && userPreferencesPage.serverFailed == true)
-                    Settings.Default.ServerName = userPreferencesPage.orginalServerName;
+                    Settings.Default.ServerName = userPreferencesPage.originalServerName;
 
                 SavePropertyChanges();
                 FrmManifest.Navigate(startPage);                
@@ -594,7 +594,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
           
         private void cmdNextPage_Executed(object sender, ExecutedRoutedEventArgs e)
         {            
-            bool inboundNavigationBackBasedOnCondition = false;
+            bool canGoForward = false;
 
             if (startPage.rbAccounts.IsChecked.Value == true)
             {
@@ -620,13 +620,13 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                 {
                     if (FrmManifest.CanGoForward == true)
                     {
-                        inboundNavigationBackBasedOnCondition = true;
-                        _inboundController.next_Helper(inboundNavigationBackBasedOnCondition);
+                        canGoForward = true;
+                        _inboundController.next_Helper(canGoForward);
                     }
                     else
                     {
-                        inboundNavigationBackBasedOnCondition = false;
-                        _inboundController.next_Helper(inboundNavigationBackBasedOnCondition);
+                        canGoForward = false;
+                        _inboundController.next_Helper(canGoForward);
                     }
                 }
             }
@@ -642,13 +642,13 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                 {
                     if (FrmManifest.CanGoForward == true)
                     {
-                        inboundNavigationBackBasedOnCondition = true;
-                        _manifestController.next_Helper(inboundNavigationBackBasedOnCondition);
+                        canGoForward = true;
+                        _manifestController.next_Helper(canGoForward);
                     }
                     else
                     {
-                        inboundNavigationBackBasedOnCondition = false;
-                        _manifestController.next_Helper(inboundNavigationBackBasedOnCondition);
+                        canGoForward = false;
+                        _manifestController.next_Helper(canGoForward);
                     }   
                 }                
             }
@@ -673,13 +673,13 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                 {
                     if (FrmManifest.CanGoForward == true)
                     {
-                        inboundNavigationBackBasedOnCondition = true;
-                        _trailerController.next_Helper(inboundNavigationBackBasedOnCondition);
+                        canGoForward = true;
+                        _trailerController.next_Helper(canGoForward);
                     }
                     else
                     {
-                        inboundNavigationBackBasedOnCondition = false;
-                        _trailerController.next_Helper(inboundNavigationBackBasedOnCondition);
+                        canGoForward = false;
+                        _trailerController.next_Helper(canGoForward);
                     }   
                 }                
             }
@@ -745,12 +745,12 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
             }
         }
 
-        private void cmdPrevioustPage_Executed(object sender, ExecutedRoutedEventArgs e)
+        private void cmdPreviousPage_Executed(object sender, ExecutedRoutedEventArgs e)
         {
             if (startPage.rbPreferences.IsChecked.Value == true)
             {
                 if (userPreferencesPage != null && userPreferencesPage.serverFailed == true)
-                    Settings.Default.ServerName = userPreferencesPage.orginalServerName;
+                    Settings.Default.ServerName = userPreferencesPage.originalServerName;
 
                 SavePropertyChanges();
             }
@@ -762,9 +762,9 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
         private void Window_MouseWheel(object sender, MouseWheelEventArgs e)
         {
             if (e.Delta > 0)
-                resizeControl.uiIntergerUpDown.Value = resizeControl.uiIntergerUpDown.Value + 1;
+                resizeControl.uiIntegerUpDown.Value = resizeControl.uiIntegerUpDown.Value + 1;
             else
-                resizeControl.uiIntergerUpDown.Value = resizeControl.uiIntergerUpDown.Value - 1;
+                resizeControl.uiIntegerUpDown.Value = resizeControl.uiIntegerUpDown.Value - 1;
         }
                 
         private void Window_Closing(object sender, CancelEventArgs e)
@@ -794,9 +794,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
 
         private void FrmManifest_LoadCompleted(object sender, NavigationEventArgs e)
         {
-            var pg = (Page) e.Content;
-
-            if (pg.GetType().Name == "StartPage")
+            if (e.Content.GetType().Name == "StartPage")
             {             
                 Title = "PalSist Launcher";
                 imgPalSist.Opacity = 0.25;
@@ -885,7 +883,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
 
         private void SavePropertyChanges()
         {            
-            resizeControl.sCale.IsChecked = Settings.Default.ScaleWindowSizeChanges;
+            resizeControl.scale.IsChecked = Settings.Default.ScaleWindowSizeChanges;
             Settings.Default.Save();                       
             propertyChanged = false;
             showResetFormSize_Helper();
@@ -928,8 +926,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                 if (accountsPage != null && accountsPage.formHasChanges == true)
                 {
                     var msgResult = MessageBoxHelper.YesNo(this, "Do want to save changes?");
-                    var hl = msgResult == true;
-                    if (hl)
+                    if (msgResult == true)
                     {
                         if (!(accountsPage.accountAddresses.postcode.GetBindingExpression(TextBox.TextProperty).HasError == false &&
                             accountsPage.collectionAddresses.postcode.GetBindingExpression(TextBox.TextProperty).HasError == false &&
@@ -947,8 +944,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                     }
                     else
                     {
-                        var h2 = msgResult == false;
-                        if (h2)
+                        if (msgResult == false)
                         {
                             shutDown = false;
                         }
@@ -969,16 +965,14 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                 if (company != null && company.HasChanges)
                 {
                     var msgResult = MessageBoxHelper.YesNo(this, "Do want to save changes?");
-                    var hl = msgResult == true;
-                    if (hl == true)
+                    if (msgResult == true)
                     {
                         companyPage.save_Helper();
                         shutDown = false;
                     }
                     else
                     {
-                        var h2 = msgResult == false;
-                        if (h2)
+                        if (msgResult == false)
                         {
                             shutDown = false;
                         }
@@ -1000,8 +994,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                     if (_inboundController != null && _inboundController.emailSent == false)
                     {
                         var msgResult = MessageBoxHelper.YesNo(this, "Do want to cancel and close the Inbound Trailer Receipt Wizard?");
-                        var hl = msgResult == true;
-                        if (hl == true)
+                        if (msgResult == true)
                         {
                             if (string.IsNullOrEmpty(_inboundController.ManifestFileSaved) == false &&
                                 File.Exists(_inboundController.ManifestFileSaved))
@@ -1021,8 +1014,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                         }
                         else
                         {
-                            var h2 = msgResult == false;
-                            if (h2)
+                            if (msgResult == false)
                             {
                                 shutDown = true;
                             }
@@ -1042,7 +1034,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                     if (msgResult == true)
                     {
                         shutDown = false;
-                        if (savePartialMainfests.IsChecked == true)
+                        if (savePartialManifests.IsChecked == true)
                         {
                             var manifestService = new ManifestService(true);
                             saveCount = manifestService.Save(_manifestController.newManifest);                            
@@ -1072,9 +1064,9 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
                     {
                         shutDown = false;
 
-                        if (savePartialMainfests.IsChecked == true)
+                        if (savePartialManifests.IsChecked == true)
                         {
-                            _trailerController.RemoveIncompeleteAddedConsignments();
+                            _trailerController.RemoveIncompleteAddedConsignments();
                             if (_trailerController.CheckForCompletedConsignments() == true)
                             {
                                 var manifestService = new ManifestService(true);                                
@@ -1365,7 +1357,6 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
             if (e.Key == Key.F1)
             {
                 e.Handled = true;
-                FrameworkElement fe = e.OriginalSource as FrameworkElement;
                 if (HelpForm == null)
                 {                    
                     HelpForm = new HelpForm();                    

@@ -48,10 +48,10 @@ namespace Teltebex.PalSist.UI.PalSist.Forms
 		private void reportPreview_Navigated(object sender, NavigationEventArgs e)
 		{
 			// Without a launcher ancestor the page keeps its default zoom.
-			MainLauncherForm mlf = VisualTreeHelpers.FindAncestor<MainLauncherForm>(this);
-			if (mlf != null)
+			MainLauncherForm mainLauncherForm = VisualTreeHelpers.FindAncestor<MainLauncherForm>(this);
+			if (mainLauncherForm != null)
 			{
-				ZoomReport((int)mlf.resizeControl.uiIntergerUpDown.Value);
+				ZoomReport((int)mainLauncherForm.resizeControl.uiIntegerUpDown.Value);
 			}
 		}
 

@@ -180,8 +180,7 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
 			CreditBalance creditbalance = new CreditBalance();
 				// CheckCreditBalance runs on creditThread, so every UI change goes through
 				// Dispatcher.Invoke. The placeholder shows until the service replies.
-				Action action1 = () => creditBalance.Text = "??? Credits";
-				Dispatcher.Invoke(action1);
+				Dispatcher.Invoke(new Action(() => creditBalance.Text = "??? Credits"));
 
 			// This blocking lookup runs off the UI thread. The control stays responsive while the
 			// credit service is called.
@@ -194,12 +193,10 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
 		private void UpdateCreditDisplay(CreditBalance creditbalance)
 		{
 				// With the "###" format, a balance of 0 prints no digits, giving " Credits".
-				Action action2 = () => this.creditBalance.Text = string.Format("{0:###} Credits", creditbalance.Balance);
-				Dispatcher.Invoke(action2);
+				Dispatcher.Invoke(new Action(() => this.creditBalance.Text = string.Format("{0:###} Credits", creditbalance.Balance)));
 
 				// Percentage is a fraction scaled to the bar: 0.25 shows as 25.
-				Action action3 = () => this.creditBar.Value = creditbalance.Percentage * 100;
-				Dispatcher.Invoke(action3);
+				Dispatcher.Invoke(new Action(() => this.creditBar.Value = creditbalance.Percentage * 100));
 		}
 
 		private void ClearAddress()
@@ -507,24 +504,24 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
 							// street lookups by ISO2 code.
 							if (country.CountryID >= 28)
 							{
-								var presultFinds = this.dgPostcodeList.ItemsSource as List<AddressFind>;
+								var postcodeFinds = this.dgPostcodeList.ItemsSource as List<AddressFind>;
 
-								if (presultFinds == null)
+								if (postcodeFinds == null)
 								{
-									presultFinds = new List<AddressFind>();
+									postcodeFinds = new List<AddressFind>();
 
-									this.dgPostcodeList.ItemsSource = presultFinds;
+									this.dgPostcodeList.ItemsSource = postcodeFinds;
 								}
 
 								var addressFinds = this.UserControlPostcodeAnywhereAddressService.ReturnAddressUKFind(
 									this.premisesLevelKey, this.postcodeKey.Text.ToString(), this.debugMode)
 									.OrderBy(s => s.StreetAddress);
 
-								presultFinds.Clear();
+								postcodeFinds.Clear();
 
 								foreach (var addressFind in addressFinds)
 								{
-									presultFinds.Add(addressFind);
+									postcodeFinds.Add(addressFind);
 								}
 
 								this.dgPostcodeList.Items.Refresh();
@@ -533,48 +530,48 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
 							{
                                 if (this.postcodeSearch.IsChecked.Value)
                                 {
-                                    var presultFinds = this.dgPostcodeList.ItemsSource as List<AddressFind>;
+                                    var postcodeFinds = this.dgPostcodeList.ItemsSource as List<AddressFind>;
 
-                                    if (presultFinds == null)
+                                    if (postcodeFinds == null)
                                     {
-                                        presultFinds = new List<AddressFind>();
-                                        this.dgPostcodeList.ItemsSource = presultFinds;
+                                        postcodeFinds = new List<AddressFind>();
+                                        this.dgPostcodeList.ItemsSource = postcodeFinds;
                                     }
 
                                     var addressFinds = this.UserControlPostcodeAnywhereAddressService.ReturnAddressIntByPostalCodeResults(
                                         this.premisesLevelKey, country.ISO2, this.postcodeKey.Text.ToString(), -1, this.debugMode);
 
-                                    presultFinds.Clear();
+                                    postcodeFinds.Clear();
 
                                     foreach (var addressFind in addressFinds)
                                     {
-                                        presultFinds.Add(addressFind);
+                                        postcodeFinds.Add(addressFind);
                                     } 
 
                                     this.dgPostcodeList.Items.Refresh();
                                 }
                                 else if (this.streetSearch.IsChecked.Value)
                                 {
-                                    var presultList = this.dgPostcodeList.ItemsSource as List<IntList>;
+                                    var postcodeList = this.dgPostcodeList.ItemsSource as List<IntList>;
 
                                     // Web street search needs at least 4 non-space characters.
                                     // Shorter keys leave the grid unchanged.
                                     if (this.postcodeKey.IsLoaded && this.postcodeKey.Text.Trim().Length >= 4)
                                     {
-                                        if (presultList == null)
+                                        if (postcodeList == null)
                                         {
-                                            presultList = new List<IntList>();
-                                            this.dgPostcodeList.ItemsSource = presultList;
+                                            postcodeList = new List<IntList>();
+                                            this.dgPostcodeList.ItemsSource = postcodeList;
                                         }
 
                                         var addressFinds = this.UserControlPostcodeAnywhereAddressService.ReturnAddressIntListStreets(
                                             this.premisesLevelKey, country.ISO2, this.postcodeKey.Text.ToString().Replace('’', '\''), this.debugMode);
 
-                                        presultList.Clear();
+                                        postcodeList.Clear();
 
                                         foreach (var addressFind in addressFinds)
                                         {
-                                            presultList.Add(addressFind);
+                                            postcodeList.Add(addressFind);
                                         }
 
                                         this.dgPostcodeList.Items.Refresh();
@@ -1363,22 +1360,22 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
 
 						if (intList != null)
 						{
-							var presultFinds = this.dgPostcodeList.ItemsSource as List<AddressFind>;
+							var postcodeFinds = this.dgPostcodeList.ItemsSource as List<AddressFind>;
 
-							if (presultFinds == null)
+							if (postcodeFinds == null)
 							{
-								presultFinds = new List<AddressFind>();
-								this.dgPostcodeList.ItemsSource = presultFinds;
+								postcodeFinds = new List<AddressFind>();
+								this.dgPostcodeList.ItemsSource = postcodeFinds;
 							}
 
 							var addressFinds = this.UserControlPostcodeAnywhereAddressService.ReturnAddressIntRetrieveByStreet(
 								this.premisesLevelKey, country.ISO2, intList.StreetAddress, -1, this.debugMode);
 
-							presultFinds.Clear();
+							postcodeFinds.Clear();
 
 							foreach (var streetAddressFind in addressFinds)
 							{
-								presultFinds.Add(streetAddressFind);
+								postcodeFinds.Add(streetAddressFind);
 							}
 
 							this.dgPostcodeList.Items.Refresh();
@@ -1420,11 +1417,11 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
         {
             if (this.localdata.IsLoaded)
             {
-                var presultFinds = this.dgPostcodeList.ItemsSource as List<AddressFind>;
+                var postcodeFinds = this.dgPostcodeList.ItemsSource as List<AddressFind>;
 
-                if (presultFinds != null)
+                if (postcodeFinds != null)
                 {
-                    presultFinds.Clear();
+                    postcodeFinds.Clear();
                     this.dgPostcodeList.Items.Refresh();
                 }
 
@@ -1443,11 +1440,11 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
 		{
             if (this.searchWeb.IsLoaded)
             {
-                var presultFinds = this.dgPostcodeList.ItemsSource as List<AddressFind>;
+                var postcodeFinds = this.dgPostcodeList.ItemsSource as List<AddressFind>;
 
-                if (presultFinds != null)
+                if (postcodeFinds != null)
                 {
-                    presultFinds.Clear();
+                    postcodeFinds.Clear();
                     this.dgPostcodeList.Items.Refresh();
                 }
 

@@ -203,9 +203,9 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls {
             if (e.Key == Key.Return) {
                 e.Handled = true;
                 var txtBox = sender as cTextBox;
-                BindingExpression x = txtBox.GetBindingExpression(TextBox.TextProperty);
-                x.UpdateSource();
-                if (x.HasError) {
+                BindingExpression binding = txtBox.GetBindingExpression(TextBox.TextProperty);
+                binding.UpdateSource();
+                if (binding.HasError) {
                 } else {
                     var ue = e.OriginalSource as FrameworkElement;
                     ue.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
@@ -224,12 +224,12 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls {
 
             var txtBox = sender as cTextBox;
 
-            BindingExpression x = txtBox.GetBindingExpression(TextBox.TextProperty);
+            BindingExpression binding = txtBox.GetBindingExpression(TextBox.TextProperty);
 
             // Assigning Text below raises TextChanged again. The flag makes that nested call skip
             // the source update and only clear the flag.
             if (!txtBox.CharRemoved) {
-                x.UpdateSource();
+                binding.UpdateSource();
 
                 if (txtBox.Text.Length > 20)
                 {
@@ -249,9 +249,9 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls {
         /// </summary>
         private void number_LostFocus(object sender, RoutedEventArgs e) {
             var txtBox = sender as cTextBox;
-            BindingExpression x = txtBox.GetBindingExpression(TextBox.TextProperty);
+            BindingExpression binding = txtBox.GetBindingExpression(TextBox.TextProperty);
 
-            x.UpdateSource();
+            binding.UpdateSource();
         }
 
         #endregion

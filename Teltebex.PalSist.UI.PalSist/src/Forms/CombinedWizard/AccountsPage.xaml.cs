@@ -32,7 +32,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
         private CollectionViewSource accountDeliveryAddressesViewSource;
         public bool formHasChanges;
         private bool revertingChanges;
-        private MainLauncherForm mainLaucherForm;
+        private MainLauncherForm mainLauncherForm;
         private static bool editMode;
         private ObservableCollection<ServiceSurcharge> allServiceSurcharges;
 
@@ -305,7 +305,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
                     {
                         account = dataGridAccounts.SelectedItem as Account;
 
-                        if (MessageBoxHelper.YesNo(mainLaucherForm, "Do you want to delete the Account?" + System.Environment.NewLine + System.Environment.NewLine +
+                        if (MessageBoxHelper.YesNo(mainLauncherForm, "Do you want to delete the Account?" + System.Environment.NewLine + System.Environment.NewLine +
                             account.Code + " " + account.Name) == true)
                         {
                             // account_Filter drops items whose IsDeleted is true, so this hides
@@ -321,7 +321,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
                     {
                         Address address = (Address)dataGridCollectionAddresses.dataGridAddresses.SelectedItem;
 
-                        if (MessageBoxHelper.YesNo(mainLaucherForm, "Do you want to delete the collection address?" + System.Environment.NewLine + System.Environment.NewLine +
+                        if (MessageBoxHelper.YesNo(mainLauncherForm, "Do you want to delete the collection address?" + System.Environment.NewLine + System.Environment.NewLine +
                              address.FullAddress) == true)
                         {
                             address.IsDeleted = true;
@@ -342,7 +342,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
                     {
                         Address address = (Address)dataGridDeliveryAddresses.dataGridAddresses.SelectedItem;
 
-                        if (MessageBoxHelper.YesNo(mainLaucherForm, "Do you want to delete the delivery address?" + System.Environment.NewLine + System.Environment.NewLine +
+                        if (MessageBoxHelper.YesNo(mainLauncherForm, "Do you want to delete the delivery address?" + System.Environment.NewLine + System.Environment.NewLine +
                              address.FullAddress) == true)
                         {
                             address.IsDeleted = true;
@@ -366,32 +366,32 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
                 #region Update Display
 
                 //this will get only the parent window using VisualTreeHelpers
-                mainLaucherForm = VisualTreeHelpers.FindAncestor<MainLauncherForm>(this);
+                mainLauncherForm = VisualTreeHelpers.FindAncestor<MainLauncherForm>(this);
                 // Making the wizard buttons a focus scope lets them take keyboard focus without
                 // taking logical focus from the field being edited.
-                FocusManager.SetIsFocusScope(mainLaucherForm.wizardButtons.LayoutRoot, true);
+                FocusManager.SetIsFocusScope(mainLauncherForm.wizardButtons.LayoutRoot, true);
 
                 #region save buttons
 
-                mainLaucherForm.Title = Title;
-                mainLaucherForm.saveButtons.Visibility = Visibility.Visible;
+                mainLauncherForm.Title = Title;
+                mainLauncherForm.saveButtons.Visibility = Visibility.Visible;
 
                 #endregion
 
                 #region help buttons
 
-                mainLaucherForm.helpButtons.Visibility = Visibility.Visible;
+                mainLauncherForm.helpButtons.Visibility = Visibility.Visible;
 
                 #endregion
 
                 #region navigation buttons
 
-                mainLaucherForm.navigationButtons.Visibility = Visibility.Visible;
+                mainLauncherForm.navigationButtons.Visibility = Visibility.Visible;
 
                 #endregion
 
                 #region resize Controls
-                mainLaucherForm.resizeControl.Visibility = Visibility.Visible;
+                mainLauncherForm.resizeControl.Visibility = Visibility.Visible;
                 #endregion
 
                 #endregion
@@ -564,8 +564,8 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
                         {
                             //Focus on the POD Sist setting tab before saving so that we trigger the LostFocus event associated with the checkboxes in the POD Sist settings tab 
                             //and grid view.  This is required because WPF does not associate LostFocus events with binding source update.
-                            pODSistSettingsTAB.Focus();
-                            Keyboard.Focus(pODSistSettingsTAB);
+                            pODSistSettingsTab.Focus();
+                            Keyboard.Focus(pODSistSettingsTab);
 
                             //Update the bindings as the Account bindings is dependant upon child collection entities 
                             //e.g PODSistGenericCollection which has been updated via the above focus change above
@@ -1781,7 +1781,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
                     uie.MoveFocus(new TraversalRequest(FocusNavigationDirection.Down));
                     // The Down move is followed by a fixed focus on the wizard's Previous button,
                     // which is where focus ends up.
-                    mainLaucherForm.wizardButtons.previous.Focus();
+                    mainLauncherForm.wizardButtons.previous.Focus();
                 }
                 else
                 {
@@ -1808,7 +1808,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
                 }
                 else
                 {
-                    mainLaucherForm.wizardButtons.Focus();
+                    mainLauncherForm.wizardButtons.Focus();
                 }
 
             }

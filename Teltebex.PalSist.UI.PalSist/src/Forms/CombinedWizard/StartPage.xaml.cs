@@ -45,7 +45,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard
                 // wizard buttons do not shift.
                 mainWindow.wizardButtons.finish.Visibility = Visibility.Hidden;
 
-                mainWindow.savePartialMainfests.Visibility = Visibility.Collapsed;
+                mainWindow.savePartialManifests.Visibility = Visibility.Collapsed;
                 // Returning to the start page resets the static save counter, together with hiding
                 // the partial-manifest save button.
                 MainLauncherForm.saveCount = 0;

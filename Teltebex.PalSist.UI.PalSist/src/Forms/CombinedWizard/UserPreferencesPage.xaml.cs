@@ -37,7 +37,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
         private CollectionViewSource palletsViewSource;
         private CollectionViewSource parcelsViewSource;
         private string palSistServer = string.Empty;
-        public string orginalServerName;
+        public string originalServerName;
         public bool serverFailed;
         #endregion
         #region Constructor
@@ -59,13 +59,13 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
             // treats an unset radio button as not checked.
             ServiceSurchargesViewSource.Source = service.GetServiceSurcharges(true);
 
-            ConItemDefService service2 = new ConItemDefService();
+            ConItemDefService conItemDefService = new ConItemDefService();
             this.palletsViewSource =
                 (CollectionViewSource) this.Resources["PalletsViewSource"];
             this.parcelsViewSource =
                 (CollectionViewSource) this.Resources["ParcelsViewSource"];
-            this.palletsViewSource.Source = service2.GetPalletDefs();
-            this.parcelsViewSource.Source = service2.GetParcelDefs();
+            this.palletsViewSource.Source = conItemDefService.GetPalletDefs();
+            this.parcelsViewSource.Source = conItemDefService.GetParcelDefs();
 
             this.UsersViewSource =
                 (CollectionViewSource) this.Resources["UsersViewSource"];
@@ -145,7 +145,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
             // form.
             this.UsersViewSource.Source = this.mainLauncherForm.CheckForRegisteredUser();
 
-            this.orginalServerName = Properties.Settings.Default.ServerName;
+            this.originalServerName = Properties.Settings.Default.ServerName;
             cboAvailableServers.ItemsSource = MainLauncherForm.serverList;
 
             // Makes the wizard buttons a separate focus scope so clicking them does not take
@@ -236,10 +236,10 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
         private void cmdRecover_Executed(object sender, ExecutedRoutedEventArgs e) {
             switch (this.preferenceTabs.SelectedIndex) {
                 case 4:
-                    bool? result4 = MessageBoxHelper.YesNo(this.mainLauncherForm,
+                    bool? palletResult = MessageBoxHelper.YesNo(this.mainLauncherForm,
                         "Do want to recover the Pallet Definition?" + Environment.NewLine +
                         Environment.NewLine + this.palletDefEdit.description.Text);
-                    if (result4 == true) {
+                    if (palletResult == true) {
                         EditAddMode(true, false);
                         this.palletDefEdit.description.Focus();
                         Keyboard.Focus(palletDefEdit.description);
@@ -250,10 +250,10 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
                     }
                     break;
                 case 5:
-                    bool? result5 = MessageBoxHelper.YesNo(this.mainLauncherForm,
+                    bool? parcelResult = MessageBoxHelper.YesNo(this.mainLauncherForm,
                         "Do want to recover the Parcel Definition?" + Environment.NewLine +
                         Environment.NewLine + this.parcelDefEdit.description.Text);
-                    if (result5 == true) {
+                    if (parcelResult == true) {
                         EditAddMode(true, false);
                         this.parcelDefEdit.description.Focus();
                         Keyboard.Focus(parcelDefEdit.description);
@@ -262,12 +262,12 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
                     }
                     break;
                 case 6:
-                    bool? result6 = MessageBoxHelper.YesNo(this.mainLauncherForm,
+                    bool? surchargeResult = MessageBoxHelper.YesNo(this.mainLauncherForm,
                         "Do want to reactivate the Service Surcharge?" + Environment.NewLine +
                         Environment.NewLine + this.serviceSurchargeEdit.cboRegion.SelectedValue + " " +
                         this.serviceSurchargeEdit.cboStatus.SelectedValue
                         + " " + this.serviceSurchargeEdit.shortText.Text + " " + this.serviceSurchargeEdit.description.Text);
-                    if (result6 == true) {
+                    if (surchargeResult == true) {
                         EditAddMode(true, false);
                         serviceSurchargeFocusHelper();
                         this.serviceSurchargesView.EditItem(this.serviceSurchargesView.CurrentItem);
@@ -789,32 +789,32 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
         private void cmdDelete_Executed(object sender, ExecutedRoutedEventArgs e) {
             switch (this.preferenceTabs.SelectedIndex) {
                 case 4:
-                    bool? result4 = MessageBoxHelper.YesNo(this.mainLauncherForm,
+                    bool? palletResult = MessageBoxHelper.YesNo(this.mainLauncherForm,
                         "Do want to delete the Pallet?" + Environment.NewLine +
                         Environment.NewLine + this.palletDefEdit.description.Text);
-                    if (result4 == true) {
+                    if (palletResult == true) {
                         EditAddMode(true, false);
                         this.palletsView.EditItem(this.palletsView.CurrentItem);
                         ((ConItemDef)this.palletsView.CurrentEditItem).IsDeleted = true;
                     }
                     break;
                 case 5:
-                    bool? result5 = MessageBoxHelper.YesNo(this.mainLauncherForm,
+                    bool? parcelResult = MessageBoxHelper.YesNo(this.mainLauncherForm,
                         "Do want to delete the Parcel?" + Environment.NewLine +
                         Environment.NewLine + this.parcelDefEdit.description.Text);
-                    if (result5 == true) {
+                    if (parcelResult == true) {
                         EditAddMode(true, false);
                         this.parcelsView.EditItem(this.parcelsView.CurrentItem);
                         ((ConItemDef)this.parcelsView.CurrentEditItem).IsDeleted = true;
                     }
                     break;
                 case 6:
-                    bool? result6 = MessageBoxHelper.YesNo(this.mainLauncherForm,
+                    bool? surchargeResult = MessageBoxHelper.YesNo(this.mainLauncherForm,
                         "Do want to deactivate the Service Surcharge?" + Environment.NewLine +
                         Environment.NewLine + this.serviceSurchargeEdit.cboRegion.SelectedValue + " " +
                         this.serviceSurchargeEdit.cboStatus.SelectedValue
                         + " " + this.serviceSurchargeEdit.shortText.Text + " " + this.serviceSurchargeEdit.description.Text);
-                    if (result6 == true) {
+                    if (surchargeResult == true) {
                         EditAddMode(true, false);
                         serviceSurchargeFocusHelper();
                         this.serviceSurchargesView.EditItem(this.serviceSurchargesView.CurrentItem);
@@ -1237,7 +1237,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
             if (cboAvailableServers.IsLoaded && cboAvailableServers.Tag == null) {
                 string serverConnect = "";
                 // A change back to the original server name gives no message.
-                if (this.orginalServerName != cboAvailableServers.SelectedValue.ToString()) {
+                if (this.originalServerName != cboAvailableServers.SelectedValue.ToString()) {
                     serverConnect = "Please restart PalSist™ to confirm server name change.";
                 }
 
@@ -1579,7 +1579,7 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
             // The IsLoaded check skips the value set while the page loads, before mainLauncherForm
             // is assigned.
             if (iud.IsLoaded)
-                this.mainLauncherForm.resizeControl.uiIntergerUpDown.Value = iud.Value;
+                this.mainLauncherForm.resizeControl.uiIntegerUpDown.Value = iud.Value;
         }
         #endregion
 
@@ -1621,20 +1621,20 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.CombinedWizard {
         #region Image Source
 
         public ImageSource ImageSource_FromFile(string strFullyQualifiedFilename) {
-            BitmapImage bi3 = new BitmapImage();
+            BitmapImage bitmap = new BitmapImage();
             try {
                 // BitmapImage.UriSource must be in a BeginInit/EndInit block.
-                bi3.BeginInit();
-                bi3.UriSource = new Uri(@"file:///" + strFullyQualifiedFilename.Replace(@"\", @"/"));
-                bi3.EndInit();
+                bitmap.BeginInit();
+                bitmap.UriSource = new Uri(@"file:///" + strFullyQualifiedFilename.Replace(@"\", @"/"));
+                bitmap.EndInit();
             }
             catch (Exception ex) {
                 // A logo that can't be loaded shows no image rather than a half-built one.
-                bi3 = null;
+                bitmap = null;
                 ErrorEmail.SendError(ex);
             }
 
-            return bi3;
+            return bitmap;
         }
 
         #endregion

@@ -33,10 +33,10 @@ namespace Teltebex.PalSist.UI.PalSist.Forms.InboundReceiptWizard
             if (dataGridManifests.SelectedIndex == -1)
                 dataGridManifests.SelectedIndex = 0;
 
-            var row1 = DataGridHelper.GetRow(this.dataGridManifests, dataGridManifests.SelectedIndex);
+            var row = DataGridHelper.GetRow(this.dataGridManifests, dataGridManifests.SelectedIndex);
 
-            if (row1 != null)
-                row1.Focus();
+            if (row != null)
+                row.Focus();
 
             // The date filter can only be changed when the setting allows it.
             receiptDate.IsEnabled = Properties.Settings.Default.Wiz3SelectFromReceiptDate;

@@ -34,10 +34,10 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.PODSist
         {
             InitializeComponent();
 
-            var vExecuteBinding = new CommandBinding(PalSistCommands.VerifyFTP);
-            vExecuteBinding.Executed += cmdVerifyFTP_Executed;
-            vExecuteBinding.CanExecute += cmdVerifyFTP_CanExecute;
-            CommandBindings.Add(vExecuteBinding);
+            var verifyFTPBinding = new CommandBinding(PalSistCommands.VerifyFTP);
+            verifyFTPBinding.Executed += cmdVerifyFTP_Executed;
+            verifyFTPBinding.CanExecute += cmdVerifyFTP_CanExecute;
+            CommandBindings.Add(verifyFTPBinding);
             btnVerifyFTP.Command = PalSistCommands.VerifyFTP;
 
             // create a new instance of a background worker
@@ -191,13 +191,11 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.PODSist
                 // catch and clears the verified flag.
                 response = (FtpWebResponse)request.GetResponse();
 
-                Action trueAction = () => fTPVerified.IsChecked = true;
-                Dispatcher.Invoke(trueAction);
+                Dispatcher.Invoke(new Action(() => fTPVerified.IsChecked = true));
             }
             catch
             {
-                Action fAction = () => fTPVerified.IsChecked = false;
-                Dispatcher.Invoke(fAction);
+                Dispatcher.Invoke(new Action(() => fTPVerified.IsChecked = false));
             }
             finally
             {
@@ -209,8 +207,7 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.PODSist
                     }
                     catch (Exception)
                     {
-                        Action fAction = () => fTPVerified.IsChecked = false;
-                        Dispatcher.Invoke(fAction);
+                        Dispatcher.Invoke(new Action(() => fTPVerified.IsChecked = false));
                     }
                 }
             }

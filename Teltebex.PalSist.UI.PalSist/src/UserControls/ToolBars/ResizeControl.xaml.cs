@@ -18,13 +18,13 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls.ToolBars
             uiScaleSlider.ToolTip = string.Format("Screen scale factor 67% - 300%. Right click mouse to reset to {0:###}%.",Properties.Settings.Default.DefaultWindowScale * 100);
 
             // The up-down shows the slider's scale as a percentage, and sets it.
-            uiScaleSlider.ValueChanged += (s, e) => uiIntergerUpDown.Value = (int)Math.Round(e.NewValue * 100);
-            uiIntergerUpDown.ValueChanged += (s, e) =>
+            uiScaleSlider.ValueChanged += (s, e) => uiIntegerUpDown.Value = (int)Math.Round(e.NewValue * 100);
+            uiIntegerUpDown.ValueChanged += (s, e) =>
             {
-                if (uiIntergerUpDown.Value.HasValue && uiIntergerUpDown.Value != (int)Math.Round(uiScaleSlider.Value * 100))
-                    uiScaleSlider.Value = uiIntergerUpDown.Value.Value / 100.0;
+                if (uiIntegerUpDown.Value.HasValue && uiIntegerUpDown.Value != (int)Math.Round(uiScaleSlider.Value * 100))
+                    uiScaleSlider.Value = uiIntegerUpDown.Value.Value / 100.0;
             };
-            uiIntergerUpDown.Value = (int)Math.Round(uiScaleSlider.Value * 100);
+            uiIntegerUpDown.Value = (int)Math.Round(uiScaleSlider.Value * 100);
         }
     }
 }
