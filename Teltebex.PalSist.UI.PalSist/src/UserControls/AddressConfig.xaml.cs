@@ -1781,11 +1781,10 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
 
 		private void dgPostcodeList_Select()
 		{
-            var element = (UIElement)this.dgPostcodeList;
+            var element = this.dgPostcodeList;
             var country = (Country)this.cboCountryList.SelectedItem;
 
-			bool isProcessedAddressFromPostOrStreet = false,
-				isProcessedAddressFromStreet = false;
+			bool isProcessedAddressFromPostOrStreet = false;
 
 			// The search key is added to the history before the selection is handled, so it is
 			// kept even if the lookups below fail.
@@ -1808,7 +1807,6 @@ namespace Teltebex.PalSist.UI.PalSist.UserControls
 					if (intList != null)
 					{
 						dgPostcodeList_SelectItem(intList);
-						isProcessedAddressFromStreet = true;
 					}
 				}
 			}
